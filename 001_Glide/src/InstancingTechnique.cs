@@ -1,0 +1,4 @@
+namespace Glide {
+    // describes the technique used to draw instanced models
+    public enum InstancingTechnique { VFetchInstancing };
+}

@@ -1,0 +1,122 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Glide
+{
+    // Shows the instruction pages, which the player flips through left and right.
+    public class InstructionState : BaseMenuState
+    {
+        private MenuOption titles;
+        private MenuOption items;
+        private MenuOption pages;
+
+        public InstructionState(StateManager newParent)
+            : base(newParent)
+        {
+            currentMenu = -1; // For the infinite menu action
+
+            SetPresence(GamerPresenceMode.Instructions);
+        }
+
+        // Construct the menu models and textures for all controls
+        protected override void CreateMenu()
+        {
+            // Create the menu entry object
+            menuTitle = new MenuOption(asset.LoadModel(12), text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "", true, Color.Green), 
+                Constants.MENU_TITLE_POSITION, asset);
+
+            // Clear menu options, as infinite version doesn't need any
+            menuOption = new MenuOption[0];
+
+            // Create instruction items
+            items = new MenuOption(asset.LoadModel(18), new Texture2D[] {
+                 asset.LoadTexture(19), asset.LoadTexture(20), asset.LoadTexture(21), 
+                 asset.LoadTexture(22), asset.LoadTexture(23), asset.LoadTexture(24), 
+                 asset.LoadTexture(25), asset.LoadTexture(26),
+                 asset.LoadTexture(39), asset.LoadTexture(40)},
+                Constants.INSTRUCTION_POSITION, asset);
+
+            // Create instruction pages
+            pages = new MenuOption(asset.LoadModel(12), new Texture2D[] {
+                 text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "1 / 10", true, Color.Green),
+                 text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "2 / 10", true, Color.Green), 
+                 text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "3 / 10", true, Color.Green),
+                 text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "4 / 10", true, Color.Green), 
+                 text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "5 / 10", true, Color.Green),
+                 text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "6 / 10", true, Color.Green), 
+                 text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "7 / 10", true, Color.Green),
+                 text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "8 / 10", true, Color.Green),
+                 text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "9 / 10", true, Color.Green),
+                 text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "10 / 10", true, Color.Green)},
+                Constants.MENU_POSITION[5], asset);
+
+            // Create instruction titles
+            titles = new MenuOption(asset.LoadModel(12), new Texture2D[] {
+                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Controls", true, Color.Green), 
+                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Basics", true, Color.Green),
+                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Basics", true, Color.Green), 
+                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Basics", true, Color.Green),
+                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Practice", true, Color.Green), 
+                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Puckbreaker", true, Color.Green),
+                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Puckbreaker", true, Color.Green), 
+                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Puckbreaker", true, Color.Green),
+                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Puckbreaker", true, Color.Green),
+                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Puckbreaker", true, Color.Green)},
+                Constants.MENU_TITLE_POSITION, asset);
+
+            items.canSlide = true;
+            items.mask = asset.LoadTexture(38); //So any part off the table will slide away
+        }
+
+        // Draw the entire menu screen
+        public override void Draw()
+        {
+            // Clear the previous screen
+            base.Draw();
+
+            // Enable transparency
+            graphics.GraphicsDevice.RenderState.AlphaBlendEnable = true;
+
+            titles.Draw(viewMatrix, projMatrix, 1);
+            items.Draw(viewMatrix, projMatrix, Vector3.One);
+            pages.Draw(viewMatrix, projMatrix, 1);
+
+            graphics.GraphicsDevice.RenderState.AlphaBlendEnable = false;
+        }
+
+        // Don't show the cursor in the instructions; arrows should be enough
+        protected override bool ShowCursor()
+        {
+            return false;
+        }
+
+        // Go to the previous screen
+        protected override void MenuLeft()
+        {
+            titles.Prev();
+            pages.Prev();
+            items.Prev();
+        }
+
+        // Go to the next screen
+        protected override void MenuRight()
+        {
+            titles.Next();
+            items.Next();
+            pages.Next();
+        }
+
+        // Take no action on move up
+        protected override void MenuUp()
+        {
+
+        }
+
+        // Take no action on move down
+        protected override void MenuDown()
+        {
+
+        }
+    }
+}
