@@ -1,0 +1,14 @@
+// Stand-in for XNA Game Studio 3.1, not the framework: the storage namespace the files import.
+namespace Microsoft.Xna.Framework.Storage
+{
+    public sealed class StorageContainer
+    {
+        private StorageContainer() { }
+
+        /// <summary>The program's folder, where the build copies its content (no trailing separator).</summary>
+        public static string TitleLocation
+        {
+            get { return StandIn.Root.TrimEnd('/', '\\'); }
+        }
+    }
+}
