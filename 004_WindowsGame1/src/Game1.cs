@@ -58,6 +58,7 @@ namespace WindowsGame1
 
         bool gameOver = false;
         int prevTimeLeft = 0;
+        bool lostMusicStarted = false;
 
         // music and sfx instances (for things lasting longer than a frame)
         SoundEffectInstance inGameMusicInstance;
@@ -330,6 +331,9 @@ namespace WindowsGame1
                     }
                     break;
                 case 3:
+                    if (lostMusicStarted)
+                        break;
+                    lostMusicStarted = true;
                     inGameMusicInstance.Stop();
                     inGameMusicInstance = music.lost.Play(1, 0, 0, false);
                     break;

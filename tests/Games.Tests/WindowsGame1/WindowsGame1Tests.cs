@@ -1,0 +1,202 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using FarseerGames.FarseerPhysics.Dynamics;
+using WindowsGame1;
+using Xunit;
+
+namespace Games.Tests
+{
+    /// <summary>The chain game: title, play with chain and fireballs, the countdown and its end.</summary>
+    public class WindowsGame1Tests
+    {
+        // Space pressed on the title at frame 6 goes up at frame 7 (no other key: A, D, W or Space held would
+        // take the branch before it): play starts; its first update is frame 8.
+        private const string StartWithSpace = "5\n1 Key.Space\n1\n";
+        private const string Objects = "Textures/(?:chicken|goat|cow|tree)";
+
+        private static T Field<T>(Game1 game, string name)
+        {
+            return (T)typeof(Game1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game);
+        }
+
+        /// <summary>A game past its first frame, whose random choices (objects, fireball speeds) are made repeatable.</summary>
+        private static Game1 NewGame(GameRun run)
+        {
+            Game1 game = new Game1();
+            run.Ticks(game, 1);
+            typeof(Game1).GetField("random", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(game, new Random(1));
+            return game;
+        }
+
+        private static List<Body> Fireballs(Game1 game)
+        {
+            return Field<IEnumerable>(game, "currentListOfProjectiles").Cast<object>()
+                .Select(g => (Body)g.GetType().GetProperty("Body").GetValue(g)).ToList();
+        }
+
+        private static string LastFrame(GameRun run)
+        {
+            return run.Trace.Split('\n').Last(line => line.StartsWith("frame "));
+        }
+
+        /// <summary>How many of an item (a regex) the frame line draws: "item xN", "item" or none.</summary>
+        private static int Count(string frame, string item)
+        {
+            return Regex.Matches(frame, "(?:: |, )" + item + "(?: x(\\d+))?(?=,|$)")
+                .Cast<Match>().Sum(m => m.Groups[1].Success ? int.Parse(m.Groups[1].Value) : 1);
+        }
+
+        /// <summary>Ticks up to the given frame, one at a time: the frame at which each printed line first appeared.</summary>
+        private static Dictionary<string, int> Play(GameRun run, Game1 game, int fromFrame, int toFrame)
+        {
+            Dictionary<string, int> first = new Dictionary<string, int>();
+            for (int frame = fromFrame; frame <= toFrame; frame++)
+            {
+                int seen = run.Trace.Length;
+                game.Tick();
+                foreach (string line in run.Trace.Substring(seen).Split('\n'))
+                    if (line.Length > 0 && !first.ContainsKey(line))
+                        first[line] = frame;
+            }
+            return first;
+        }
+
+        [Fact]
+        public void TitleClicksThroughInstructionsToPlay_SpaceStartsPlay()
+        {
+            using (GameRun run = new GameRun("10\n1 MouseLeft\n10\n1 MouseLeft\n10\n"))
+            using (Game1 game = new Game1())
+            {
+                run.Ticks(game, 24);
+                Assert.Contains("frame 1: Textures/Title Screen, \"Click for Instructions\"", run.Trace);
+                Assert.Contains("frame 12: Textures/instructions, \"Click to Play \"", run.Trace);
+                Assert.Contains("frame 24: Textures/inGameBackground, Textures/chain x10, Textures/human x20", run.Trace);
+            }
+            using (GameRun run = new GameRun(StartWithSpace + "10\n"))
+            using (Game1 game = new Game1())
+            {
+                run.Ticks(game, 8);
+                Assert.Contains("frame 8: Textures/inGameBackground, Textures/chain x10, Textures/human x20", run.Trace);
+                Assert.Contains("sound SFX/60seconds", run.Trace);
+            }
+        }
+
+        [Fact]
+        public void ADSwingTheChain_WReleasesItsObjectOntoPeopleOrBesideThem_NextObjectAfterASecond()
+        {
+            // A or D on frames 8 to 27, W on frame 98: it goes up and releases the object on frame 99
+            foreach (string keys in new[] { "20 Key.A\n", "20 Key.D\n" })
+            {
+                using (GameRun run = new GameRun(StartWithSpace + keys + "70\n1 Key.W\n300\n"))
+                using (Game1 game = NewGame(run))
+                {
+                    run.Ticks(game, 98);
+                    Assert.Contains("sound SFX/Release02", run.Trace);
+                    Assert.Equal(1, Count(LastFrame(run), Objects));
+
+                    // the timer's second ends on frames 67, 127, ...: a new object hangs on the chain
+                    run.Ticks(game, 126 - 99);
+                    Assert.Equal(1, Count(LastFrame(run), Objects));
+                    run.Ticks(game, 1);
+                    Assert.Equal(2, Count(LastFrame(run), Objects));
+
+                    // swung by A it lands beside the people; by D on them, and they are removed with a scream
+                    run.Ticks(game, 300);
+                    bool hit = keys.Contains("D");
+                    Assert.Equal(hit, Count(LastFrame(run), "Textures/human") < 20);
+                    Assert.Equal(hit, Regex.IsMatch(run.Trace, "sound SFX/Sc?reams?\\w+"));
+                }
+            }
+        }
+
+        [Fact]
+        public void WReleasesOnlyWhenItGoesUp()
+        {
+            using (GameRun run = new GameRun(StartWithSpace + "30 Key.W\n10\n"))
+            using (Game1 game = NewGame(run))
+            {
+                run.Ticks(game, 36);
+                Assert.DoesNotContain("sound SFX/Release02", run.Trace);
+                run.Ticks(game, 1);
+                Assert.Contains("sound SFX/Release02", run.Trace);
+            }
+        }
+
+        [Fact]
+        public void SpaceLaunchesFireballsFromBothSidesThatRemovePeople()
+        {
+            using (GameRun run = new GameRun(StartWithSpace + "20 Key.Space\n200\n"))
+            using (Game1 game = NewGame(run))
+            {
+                run.Ticks(game, 7);
+                Assert.Equal(2, Count(LastFrame(run), "Textures/fireball"));
+                List<Body> pair = Fireballs(game);
+                Assert.True(pair[0].Position.X < 100 && pair[1].Position.X > 700);
+
+                run.Ticks(game, 19);
+                Assert.Equal(40, Count(LastFrame(run), "Textures/fireball"));
+                Assert.Equal(20, Count(LastFrame(run), "Textures/human"));
+                run.Ticks(game, 100);
+                Assert.True(Count(LastFrame(run), "Textures/human") < 20, LastFrame(run));
+                Assert.Matches("sound SFX/Sc?reams?\\w+", run.Trace);
+            }
+        }
+
+        [Fact]
+        public void CountdownAnnouncesThenEndsWithFireballRainAndTheFailScreenMusicOnce()
+        {
+            using (GameRun run = new GameRun(StartWithSpace + "4200\n"))
+            using (Game1 game = NewGame(run))
+            {
+                Dictionary<string, int> at = Play(run, game, 2, 4200);
+
+                // a second of the timer is 60 frames; play's first update is frame 8
+                Assert.Equal(new[] { 8, 8 + 15 * 60, 8 + 30 * 60, 8 + 45 * 60, 8 + 50 * 60, 8 + 60 * 60 },
+                    new[] { "60", "45", "30", "15", "10", "01" }.Select(s => at["sound SFX/" + s + "seconds"]).ToArray());
+                int end = at.First(l => l.Key.Contains("\"End of Game!\"")).Value;
+                Assert.Equal(8 + 61 * 60 - 1, end);
+                Assert.Contains(at, l => l.Value == end + 60 && Count(l.Key, "Textures/fireball") == 8);
+                int fail = at.First(l => l.Key.Contains(": Textures/fail")).Value;
+                Assert.Equal(end + 6 * 60, fail);
+                Assert.Equal(fail + 1, at["sound Music/Game Jam Ending lost"]);
+                Assert.Single(Regex.Matches(run.Trace, "sound Music/Game Jam Ending lost"));
+            }
+        }
+
+        [Fact]
+        public void FailScreenComesAtOnceWhenEveryPersonIsGone()
+        {
+            using (GameRun run = new GameRun(StartWithSpace + "20 Key.Space\n600\n"))
+            using (Game1 game = NewGame(run))
+            {
+                Dictionary<string, int> at = Play(run, game, 2, 600);
+                int gone = at.First(l => l.Value > 8 && l.Key.Contains(": Textures/inGameBackground") && Count(l.Key, "Textures/human") == 0).Value;
+                Assert.True(gone < 8 + 61 * 60);
+                Assert.Equal(gone + 1, at.First(l => l.Key.Contains(": Textures/fail")).Value);
+                Assert.Single(Regex.Matches(run.Trace, "sound Music/Game Jam Ending lost"));
+            }
+        }
+
+        [Fact]
+        public void FireballLandingOnTheFloorIsTakenOutOfThePhysics()
+        {
+            using (GameRun run = new GameRun(StartWithSpace + "10 Key.Space\n600\n"))
+            using (Game1 game = NewGame(run))
+            {
+                run.Ticks(game, 500);
+                List<Body> fireballs = Fireballs(game);
+                Microsoft.Xna.Framework.Vector2[] before = fireballs.Select(b => b.Position).ToArray();
+                run.Ticks(game, 60);
+                // those on the floor (top at y 600, between the screen's sides) no longer move; the others fell past its ends
+                List<int> onFloor = Enumerable.Range(0, fireballs.Count).Where(i => before[i].Y < 600 && before[i].X > 0 && before[i].X < 800).ToList();
+                Assert.NotEmpty(onFloor);
+                Assert.All(onFloor, i => Assert.Equal(before[i], fireballs[i].Position));
+                Assert.All(Enumerable.Range(0, fireballs.Count).Except(onFloor), i => Assert.True(before[i].Y > 600));
+            }
+        }
+    }
+}
