@@ -12,7 +12,7 @@ namespace StickyFingaz.GameStates
         private Player player;
         private Level.Level level;
 
-        private int timeElapsed;
+        private float timeElapsed;
         private int timeToNext, elapsedAudioMillis;
 
         private Cue currentMusic;
@@ -88,7 +88,7 @@ namespace StickyFingaz.GameStates
         public override void Update(GameTime gameTime)
         {
 
-            timeElapsed += gameTime.ElapsedGameTime.Milliseconds;
+            timeElapsed += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
 
             switch (state) {
                 case MainGameStateState.MGSS_HAPPY:
@@ -104,6 +104,7 @@ namespace StickyFingaz.GameStates
 
             player.Update(gameTime);
             level.Update(gameTime);
+            UpdateAudio(gameTime);
         }
 
         void UpdateAudio(GameTime gameTime)

@@ -96,7 +96,7 @@ namespace StickyFingaz.Level {
         }
 
         public override void Update(GameTime gameTime) {
-            timeExisting += gameTime.ElapsedGameTime.Milliseconds / 1000.0f;
+            timeExisting += (float)gameTime.ElapsedGameTime.TotalSeconds;
 
             float fastAfterMax = 2.0f;
 

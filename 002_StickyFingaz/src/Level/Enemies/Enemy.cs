@@ -4,7 +4,6 @@ using FarseerGames.FarseerPhysics.Collisions;
 using Microsoft.Xna.Framework.Graphics;
 using StickyFingaz.Handlers;
 using Microsoft.Xna.Framework;
-using StickyFingaz.Level.Items;
 
 namespace StickyFingaz.Level.Enemies
 {

@@ -1,0 +1,8 @@
+namespace StickyFingaz.Handlers
+{
+    public enum SpriteType
+    {
+        NORMAL,
+        DESTINATION_RECTANGLE
+    }
+}

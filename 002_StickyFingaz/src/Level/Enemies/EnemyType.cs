@@ -1,0 +1,8 @@
+namespace StickyFingaz.Level.Enemies
+{
+    public enum EnemyType
+    {
+        BUNNY,
+        BEAR
+    }
+}
