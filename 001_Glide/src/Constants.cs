@@ -53,6 +53,9 @@ namespace Glide
         // Holds the background color.
         public static Color BACKGROUND_COLOR = Color.Purple;
 
+        // Names the 4 player colors by index.
+        public enum BasicColors { RED, GREEN, BLUE, CYAN };
+
         // Holds the 4 player colors. RED, GREEN, BLUE, CYAN
         public static Vector3[] PLAYER_COLOR = { new Vector3(1, .2f, .2f), new Vector3(.2f, 1, .2f),
             new Vector3(.2f, .2f, 1), new Vector3(0, 1, 1) };
@@ -171,12 +174,36 @@ namespace Glide
         // Collider category for the blocks
         public static CollisionCategory BLOCK_COLLIDER = CollisionCategory.Cat7;
 
+        // Collider category for the long side walls
+        public static CollisionCategory PADDLE_FLOOR_COLLIDER = CollisionCategory.Cat2;
+
+        // What the side walls stop: puck and mallets
+        public static CollisionCategory PADDLE_FLOOR_COLLIDES = CollisionCategory.All;
+
+        // What the end rails and goal lanes stop: the puck only
+        public static CollisionCategory PUCK_RAIL_COLLIDES = PUCK_COLLIDER;
+
+        // What the mallet rails stop: the mallets only
+        public static CollisionCategory MALLET_RAIL_COLLIDES = LEFT_ZONE_COLLIDER | RIGHT_ZONE_COLLIDER;
+
+        // What each centre zone holds back: the mallet on its side
+        public static CollisionCategory LEFT_ZONE_COLLIDES = LEFT_ZONE_COLLIDER;
+        public static CollisionCategory RIGHT_ZONE_COLLIDES = RIGHT_ZONE_COLLIDER;
+
         #endregion
         #region Input Settings
 
         // Amount of time before a menu selection will repeat at normal speed
         public static int REPEAT_DELAY = 250;
 
+        #endregion
+
+        #region Player Settings
+        // Declares the maximum number of players (one per controller)
+        public static int MAX_PLAYERS = 4;
+
+        // Names the avatar animations by their preset number
+        public enum AvatarMotion { IDLE_ONE, GOAL, WIN, LOSE };
         #endregion
 
         #region Player Positions
@@ -192,6 +219,12 @@ namespace Glide
         // Puck starting positions
         public static Vector3 PUCK_LEFT_START = new Vector3(-6.5625f, 0, 0);
         public static Vector3 PUCK_RIGHT_START = new Vector3(6.5625f, 0, 0);
+
+        // Menu text sizes in pixels
+        public static int MENU_TITLE_WIDTH = 512;
+        public static int MENU_TITLE_HEIGHT = 128;
+        public static int MENU_OPTION_WIDTH = 512;
+        public static int MENU_OPTION_HEIGHT = 128;
 
         // Menu title scale
         public static float MENU_TITLE_SIZE = 1.0f;

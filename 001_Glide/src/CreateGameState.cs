@@ -63,7 +63,7 @@ namespace Glide
         /// </summary>
         protected override void CreateMenu()
         {
-            menuTitle = new MenuOption(asset.LoadModel(AssetManager.MENU),
+            menuTitle = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                 text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, 
                 "New Game", true, Color.Green), Constants.MENU_TITLE_POSITION, asset);
 
@@ -73,7 +73,7 @@ namespace Glide
             // choices keep the same index in both versions.
             if (Guide.IsTrialMode)
             {
-                menuOption[0] = new MenuOption(asset.LoadModel(AssetManager.MENU), new Texture2D[3]
+                menuOption[0] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), new Texture2D[3]
                 {
                    text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT,
                         Constants.MENU_OPTION_SIZE, "< Round Puck >", true, Color.White),
@@ -84,7 +84,7 @@ namespace Glide
 
                 }, Constants.MENU_POSITION[0], asset);
 
-                menuOption[3] = new MenuOption(asset.LoadModel(AssetManager.MENU), new Texture2D[2]
+                menuOption[3] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), new Texture2D[2]
                 {
                     text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT,
                         Constants.MENU_OPTION_SIZE, "< White Ice >", true, Color.White),
@@ -94,7 +94,7 @@ namespace Glide
             }
             else
             {
-                menuOption[0] = new MenuOption(asset.LoadModel(AssetManager.MENU), new Texture2D[4]
+                menuOption[0] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), new Texture2D[4]
                 {
                    text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT,
                         Constants.MENU_OPTION_SIZE, "< Round Puck >", true, Color.White),
@@ -107,7 +107,7 @@ namespace Glide
                     
                 }, Constants.MENU_POSITION[0], asset);
 
-                menuOption[3] = new MenuOption(asset.LoadModel(AssetManager.MENU), new Texture2D[4]
+                menuOption[3] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), new Texture2D[4]
                 {
                     text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT,
                         Constants.MENU_OPTION_SIZE, "< White Ice >", true, Color.White),
@@ -122,7 +122,7 @@ namespace Glide
 
             // The selected index here is later cast to NSGameCount, so the order of these four
             // labels has to match that enum's values.
-            menuOption[1] = new MenuOption(asset.LoadModel(AssetManager.MENU), new Texture2D[4] {
+            menuOption[1] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), new Texture2D[4] {
                     text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "< Single Game >", true, Color.White),
                     text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "< Best of 3 >", true, Color.White),
                     text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "< Best of 5 >", true, Color.White),
@@ -131,7 +131,7 @@ namespace Glide
 
             // The selected index here is cast to NSScoreLimit, so these five labels must stay in
             // that enum's order.
-            menuOption[2] = new MenuOption(asset.LoadModel(AssetManager.MENU), new Texture2D[5] {
+            menuOption[2] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), new Texture2D[5] {
                     text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "< 1 Goal Wins >", true, Color.White),
                     text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "< 3 Goals Win >", true, Color.White),
                     text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "< 5 Goals Win >", true, Color.White),
@@ -139,7 +139,7 @@ namespace Glide
                     text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "< Free Play >", true, Color.White),
                 }, Constants.MENU_POSITION[2], asset);
 
-            menuOption[4] = new MenuOption(asset.LoadModel(AssetManager.MENU), new Texture2D[2] {
+            menuOption[4] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), new Texture2D[2] {
                     text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "< Public Game >", true, Color.White),
                     text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "< Friends Only >", true, Color.White),
                 }, Constants.MENU_POSITION[4], asset);
@@ -165,12 +165,12 @@ namespace Glide
                 NetworkSessionProperties map = new NetworkSessionProperties();
                 int gameCount = 0, scoreCount = 0;
 
-                // The raw selected indexes are stored under the NSProperties keys; the lobby gets
+                // The raw selected indexes are stored under the NSPropertyIndex keys; the lobby gets
                 // the same values again, cast or decoded.
-                map[(int)NSProperties.PUCK_TYPE] = menuOption[0].Selected();
-                map[(int)NSProperties.GAME_TYPE] = menuOption[1].Selected();
-                map[(int)NSProperties.GOAL_COUNT] = menuOption[2].Selected();
-                map[(int)NSProperties.SURF_TYPE] = menuOption[3].Selected();
+                map[(int)NSPropertyIndex.PUCK_TYPE] = menuOption[0].Selected();
+                map[(int)NSPropertyIndex.GAME_COUNT] = menuOption[1].Selected();
+                map[(int)NSPropertyIndex.SCORE_LIMIT] = menuOption[2].Selected();
+                map[(int)NSPropertyIndex.SURFACE_TYPE] = menuOption[3].Selected();
 
                 // Create the session
 
@@ -179,7 +179,7 @@ namespace Glide
                     // Friends only reserves 3 slots as private gamer slots, which XNA keeps for
                     // invited players; a public game reserves none. This is the only read of
                     // menuOption[4], which exists only for player matches.
-                    if (menuOption[4].Selected() == (int)NSVisibility.FRIENDS_ONLY)
+                    if (menuOption[4].Selected() == (int)NSAvailability.FRIENDS)
                     {
                         newSession = NetworkSession.Create(NetworkSessionType.PlayerMatch, gamers, Constants.MAX_PLAYERS, 3, map);
                     }

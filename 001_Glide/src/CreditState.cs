@@ -21,13 +21,13 @@ namespace Glide
 
         protected override void CreateMenu()
         {
-            menuTitle = new MenuOption(asset.LoadModel(AssetManager.MENU), asset.LoadTexture(AssetManager.MENU_TITLE4),
+            menuTitle = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), asset.LoadTexture(AssetManager.ASSET_GLIDE),
                 Constants.MENU_TITLE_POSITION, asset);
             menuOption = new MenuOption[1];
 
             // credits
-            menuOption[0] = new MenuOption(asset.LoadModel(AssetManager.INSTRUCTIONS),
-                asset.LoadTexture(AssetManager.INTRUCTIONS5), Constants.INSTRUCTION_POSITION, asset);
+            menuOption[0] = new MenuOption(asset.LoadModel(AssetManager.ASSET_INSTRUCTIONS),
+                asset.LoadTexture(AssetManager.ASSET_CREDITS), Constants.INSTRUCTION_POSITION, asset);
         }
 
         protected override bool ShowCursor()

@@ -83,7 +83,7 @@ namespace Glide
             physicsModel.Tag = this;
 
             // Set up the colliders based on left/right side
-            if(side == Side.left)
+            if(side == Side.LEFT)
             {
                 physicsModel.CollisionCategories = Constants.LEFT_ZONE_COLLIDER;
                 // The left mallet goes into the left-zone category and is excluded from colliding

@@ -54,7 +54,7 @@ namespace Glide
             if (refer is MainMenuState)
             {
                 // exit game
-                menuOption[1] = new MenuOption(asset.LoadModel(AssetManager.MENU),
+                menuOption[1] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                     text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT,
                     Constants.MENU_OPTION_SIZE, "Exit",
                     true, Color.White), Constants.MENU_POSITION[1], asset);
@@ -62,7 +62,7 @@ namespace Glide
             else if (refer is BreakerState && newEvent != null)
             {
                 // back to main menu
-                menuOption[1] = new MenuOption(asset.LoadModel(AssetManager.MENU),
+                menuOption[1] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                     text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT,
                     Constants.MENU_OPTION_SIZE, "Main Menu",
                     true, Color.White), Constants.MENU_POSITION[1], asset);
@@ -70,7 +70,7 @@ namespace Glide
             else
             {
                 // go back to the previous screen
-                menuOption[1] = new MenuOption(asset.LoadModel(AssetManager.MENU),
+                menuOption[1] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                     text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT,
                     Constants.MENU_OPTION_SIZE, "Go Back",
                     true, Color.White), Constants.MENU_POSITION[1], asset);
@@ -83,19 +83,19 @@ namespace Glide
         /// </summary>
         protected override void CreateMenu()
         {
-            menuTitle = new MenuOption(asset.LoadModel(AssetManager.MENU), asset.LoadTexture(AssetManager.MENU_TITLE4), 
+            menuTitle = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), asset.LoadTexture(AssetManager.ASSET_GLIDE), 
                 Constants.MENU_TITLE_POSITION, asset);
             menuOption = new MenuOption[2];
 
             // purchase full version
-            menuOption[0] = new MenuOption(asset.LoadModel(AssetManager.MENU),
+            menuOption[0] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                 text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT,
                 Constants.MENU_OPTION_SIZE, "Purchase",
                 true, Color.White), Constants.MENU_POSITION[0], asset);
 
             // list all of the full features available
-            purchase = new MenuOption(asset.LoadModel(AssetManager.INSTRUCTIONS),
-                asset.LoadTexture(AssetManager.INTRUCTIONS4), Constants.INSTRUCTION_POSITION, asset);
+            purchase = new MenuOption(asset.LoadModel(AssetManager.ASSET_INSTRUCTIONS),
+                asset.LoadTexture(AssetManager.ASSET_PURCHASE), Constants.INSTRUCTION_POSITION, asset);
         }
 
         /// <summary>
