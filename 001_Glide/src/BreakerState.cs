@@ -373,7 +373,7 @@ namespace Glide
             SetPresence(GamerPresenceMode.Level, currentLevel);
             // In trial mode the purchase menu is pushed over this state, but the level below it
             // still loads.
-            if (Guide.IsTrialMode && newLevel > Constants.TRIAL_LEVEL_LIMIT)
+            if (Guide.IsTrialMode && newLevel >= Constants.TRIAL_LEVEL_LIMIT)
             {
                 parent.Push(new PurchaseMenuState(parent, this));
             }
