@@ -131,7 +131,7 @@ namespace Games.Tests
                 Assert.Equal(255, HandAlpha(game));
                 run.Ticks(game, 31 + 240 - 112);
                 Assert.InRange(HandAlpha(game), 120, 130);
-                run.Ticks(game, 299 - 240);
+                run.Ticks(game, 298 - 240);
                 Assert.Contains("ArmBlueHand", LastFrame(run));
                 run.Ticks(game, 2);
                 Assert.DoesNotContain("ArmBlue", LastFrame(run));
