@@ -6,6 +6,6 @@ namespace FarseerGames.FarseerPhysics
     [Flags]
     public enum CollisionCategory
     {
-        None = 0, Cat1 = 1, Cat2 = 1 << 1, Cat3 = 1 << 2, Cat4 = 1 << 3, Cat5 = 1 << 4, Cat6 = 1 << 5, Cat7 = 1 << 6, All = -1
+        Cat1 = 1, Cat2 = 1 << 1, Cat3 = 1 << 2, Cat4 = 1 << 3, Cat5 = 1 << 4, Cat6 = 1 << 5, Cat7 = 1 << 6, All = -1
     }
 }

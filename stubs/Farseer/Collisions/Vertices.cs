@@ -9,7 +9,6 @@ namespace FarseerGames.FarseerPhysics.Collisions
     public class Vertices : List<Vector2>
     {
         public Vertices() { }
-        public Vertices(IEnumerable<Vector2> points) : base(points) { }
 
         /// <summary>The convex hull of the opaque pixels (alpha not 0), in pixel coordinates.</summary>
         public static Vertices CreatePolygon(uint[] data, int width, int height)

@@ -102,14 +102,6 @@ namespace Microsoft.Xna.Framework.Content
             }
             throw new ContentLoadException("Error loading \"" + path + "\". File not found.");
         }
-
-        public virtual void Unload()
-        {
-            foreach (object asset in loaded.Values)
-                if (asset is IDisposable)
-                    ((IDisposable)asset).Dispose();
-            loaded.Clear();
-        }
     }
 
     public class ContentLoadException : Exception

@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 
 namespace Microsoft.Xna.Framework.GamerServices
 {
-    public enum AvatarAnimationPreset { Stand0, Stand1, Stand2, Stand3, Stand4, Stand5, Stand6, Stand7, Clap, Wave, Celebrate }
+    public enum AvatarAnimationPreset { }
 
     public struct AvatarExpression
     {
@@ -34,7 +34,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
     }
 
-    public class AvatarRenderer : IDisposable
+    public class AvatarRenderer
     {
         public const int BoneCount = 71;
 
@@ -53,14 +53,10 @@ namespace Microsoft.Xna.Framework.GamerServices
         public void Draw(IList<Matrix> bones, AvatarExpression expression)
         {
         }
-
-        public void Dispose()
-        {
-        }
     }
 
     /// <summary>Runs its clock (looping over its length); every bone keeps the identity transform.</summary>
-    public class AvatarAnimation : IDisposable
+    public class AvatarAnimation
     {
         private static readonly TimeSpan length = TimeSpan.FromSeconds(2);
         private readonly ReadOnlyCollection<Matrix> bones;
@@ -73,7 +69,6 @@ namespace Microsoft.Xna.Framework.GamerServices
             bones = new ReadOnlyCollection<Matrix>(identity);
         }
 
-        public TimeSpan Length { get { return length; } }
         public TimeSpan CurrentPosition { get; set; }
         public ReadOnlyCollection<Matrix> BoneTransforms { get { return bones; } }
         public AvatarExpression Expression { get { return new AvatarExpression(); } }
@@ -83,10 +78,6 @@ namespace Microsoft.Xna.Framework.GamerServices
             TimeSpan position = CurrentPosition + elapsedAnimationTime;
             CurrentPosition = !loop ? (position > length ? length : position)
                 : TimeSpan.FromTicks(position.Ticks % length.Ticks);
-        }
-
-        public void Dispose()
-        {
         }
     }
 }

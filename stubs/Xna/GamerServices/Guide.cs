@@ -7,11 +7,10 @@ using Microsoft.Xna.Framework.Net;
 
 namespace Microsoft.Xna.Framework.GamerServices
 {
-    public enum MessageBoxIcon { None, Error, Warning, Alert }
+    public enum MessageBoxIcon { Error = 1, Warning }
 
     public class GamerPrivilegeException : Exception
     {
-        public GamerPrivilegeException() : base("The gamer does not have the privilege for this operation.") { }
         public GamerPrivilegeException(string message) : base(message) { }
     }
 
@@ -52,37 +51,24 @@ namespace Microsoft.Xna.Framework.GamerServices
             StandIn.Print("message Sign In: nobody signed in");
         }
 
-        public static IAsyncResult BeginShowMessageBox(PlayerIndex player, string title, string text,
-            IEnumerable<string> buttons, int focusButton, MessageBoxIcon icon, AsyncCallback callback, object state)
-        {
-            return BeginShowMessageBox(title, text, buttons, focusButton, icon, callback, state);
-        }
-
         /// <summary>Prints "message TITLE: TEXT"; the box closes at once with its default button.</summary>
         public static IAsyncResult BeginShowMessageBox(string title, string text, IEnumerable<string> buttons,
             int focusButton, MessageBoxIcon icon, AsyncCallback callback, object state)
         {
             StandIn.Print("message " + title + ": " + text);
-            MessageBoxResult result = new MessageBoxResult(state, focusButton);
+            MessageBoxResult result = new MessageBoxResult(state);
             if (callback != null)
                 callback(result);
             return result;
         }
 
-        public static int? EndShowMessageBox(IAsyncResult result)
-        {
-            return ((MessageBoxResult)result).Button;
-        }
-
         private sealed class MessageBoxResult : IAsyncResult
         {
-            public MessageBoxResult(object state, int button)
+            public MessageBoxResult(object state)
             {
                 AsyncState = state;
-                Button = button;
             }
 
-            public int? Button { get; private set; }
             public object AsyncState { get; private set; }
             public WaitHandle AsyncWaitHandle { get { return new ManualResetEvent(true); } }
             public bool CompletedSynchronously { get { return true; } }

@@ -25,17 +25,11 @@ namespace Microsoft.Xna.Framework
 
         public GraphicsDevice GraphicsDevice { get { return device; } }
 
-#pragma warning disable 67 // no device is ever lost, reset or disposed here
-        public event EventHandler DeviceCreated, DeviceDisposing, DeviceReset, DeviceResetting;
-#pragma warning restore 67
-
         void IGraphicsDeviceManager.CreateDevice()
         {
             if (device != null)
                 return;
             device = new GraphicsDevice();
-            if (DeviceCreated != null)
-                DeviceCreated(this, EventArgs.Empty);
         }
 
         bool IGraphicsDeviceManager.BeginDraw()
@@ -55,9 +49,5 @@ namespace Microsoft.Xna.Framework.Graphics
     public interface IGraphicsDeviceService
     {
         GraphicsDevice GraphicsDevice { get; }
-        event EventHandler DeviceCreated;
-        event EventHandler DeviceDisposing;
-        event EventHandler DeviceReset;
-        event EventHandler DeviceResetting;
     }
 }

@@ -4,8 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace Microsoft.Xna.Framework.Media
 {
-    public enum MediaState { Stopped, Playing }
-
     public sealed class Video
     {
         internal Video(string name)
@@ -22,7 +20,6 @@ namespace Microsoft.Xna.Framework.Media
         private Video video;
         private Texture2D frame;
 
-        public MediaState State { get; private set; }
         public bool IsMuted { get; set; }
 
         public void Play(Video video)
@@ -32,12 +29,6 @@ namespace Microsoft.Xna.Framework.Media
             if (video != this.video)
                 frame = new Texture2D(null, 1, 1, 1, TextureUsage.None, SurfaceFormat.Color) { Name = video.Name };
             this.video = video;
-            State = MediaState.Playing;
-        }
-
-        public void Stop()
-        {
-            State = MediaState.Stopped;
         }
 
         /// <summary>A blank frame named after the video.</summary>

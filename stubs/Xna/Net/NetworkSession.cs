@@ -222,10 +222,13 @@ namespace Microsoft.Xna.Framework.Net
             }
         }
 
-        /// <summary>The stand-in's invites come from the input script and carry no session to join.</summary>
+        /// <summary>An invite of the input script is to the first player match hosted on this machine.</summary>
         public static NetworkSession JoinInvited(IEnumerable<SignedInGamer> localGamers)
         {
-            throw new NetworkSessionJoinException("The session of the invitation was not found.", NetworkSessionJoinError.SessionNotFound);
+            AvailableNetworkSessionCollection found = Find(NetworkSessionType.PlayerMatch, localGamers, null);
+            if (found.Count == 0)
+                throw new NetworkSessionJoinException("The session of the invitation was not found.", NetworkSessionJoinError.SessionNotFound);
+            return Join(found[0]);
         }
 
         public void StartGame()

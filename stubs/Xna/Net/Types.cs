@@ -10,12 +10,12 @@ namespace Microsoft.Xna.Framework.Net
 
     public enum NetworkSessionState { Lobby, Playing, Ended }
 
-    public enum NetworkSessionEndReason { ClientSignedOut, HostEndedSession, RemovedByHost, Disconnected }
+    public enum NetworkSessionEndReason { HostEndedSession = 1, Disconnected = 3 }
 
     public enum NetworkSessionJoinError { SessionNotFound, SessionNotJoinable, SessionFull }
 
     [Flags]
-    public enum SendDataOptions { None = 0, Reliable = 1, InOrder = 2, ReliableInOrder = 3 }
+    public enum SendDataOptions { InOrder = 2, ReliableInOrder = 3 }
 
     public class GamerJoinedEventArgs : EventArgs
     {
@@ -78,7 +78,6 @@ namespace Microsoft.Xna.Framework.Net
     public class NetworkException : Exception
     {
         public NetworkException(string message) : base(message) { }
-        public NetworkException(string message, Exception innerException) : base(message, innerException) { }
     }
 
     public class NetworkSessionJoinException : NetworkException

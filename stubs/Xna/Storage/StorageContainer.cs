@@ -4,11 +4,5 @@ namespace Microsoft.Xna.Framework.Storage
     public sealed class StorageContainer
     {
         private StorageContainer() { }
-
-        /// <summary>The program's folder, where the build copies its content (no trailing separator).</summary>
-        public static string TitleLocation
-        {
-            get { return StandIn.Root.TrimEnd('/', '\\'); }
-        }
     }
 }

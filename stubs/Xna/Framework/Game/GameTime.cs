@@ -11,8 +11,6 @@ namespace Microsoft.Xna.Framework
     /// <summary>Times of one step of the loop: game time advances a fixed step, real time is measured.</summary>
     public class GameTime
     {
-        public GameTime() { }
-
         public GameTime(TimeSpan totalRealTime, TimeSpan elapsedRealTime, TimeSpan totalGameTime, TimeSpan elapsedGameTime)
         {
             TotalRealTime = totalRealTime;

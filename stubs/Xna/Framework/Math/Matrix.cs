@@ -5,7 +5,7 @@ using S = System.Numerics;
 namespace Microsoft.Xna.Framework
 {
     [Serializable]
-    public struct Matrix : IEquatable<Matrix>
+    public struct Matrix
     {
         public float M11, M12, M13, M14, M21, M22, M23, M24, M31, M32, M33, M34, M41, M42, M43, M44;
 
@@ -21,11 +21,6 @@ namespace Microsoft.Xna.Framework
             M31, M32, M33, M34, M41, M42, M43, M44);
 
         public static Matrix Identity => new Matrix(S.Matrix4x4.Identity);
-        public Vector3 Translation
-        {
-            get => new Vector3(M41, M42, M43);
-            set { M41 = value.X; M42 = value.Y; M43 = value.Z; }
-        }
         public Vector3 Right => new Vector3(M11, M12, M13);
         public Vector3 Left => -Right;
         public Vector3 Up => new Vector3(M21, M22, M23);
@@ -36,13 +31,8 @@ namespace Microsoft.Xna.Framework
         public static Matrix CreateTranslation(Vector3 position) => new Matrix(S.Matrix4x4.CreateTranslation(position.Num));
         public static Matrix CreateTranslation(float x, float y, float z) => new Matrix(S.Matrix4x4.CreateTranslation(x, y, z));
         public static Matrix CreateScale(float scale) => new Matrix(S.Matrix4x4.CreateScale(scale));
-        public static Matrix CreateScale(float x, float y, float z) => new Matrix(S.Matrix4x4.CreateScale(x, y, z));
-        public static Matrix CreateScale(Vector3 scales) => new Matrix(S.Matrix4x4.CreateScale(scales.Num));
         public static Matrix CreateRotationX(float radians) => new Matrix(S.Matrix4x4.CreateRotationX(radians));
         public static Matrix CreateRotationY(float radians) => new Matrix(S.Matrix4x4.CreateRotationY(radians));
-        public static Matrix CreateRotationZ(float radians) => new Matrix(S.Matrix4x4.CreateRotationZ(radians));
-        public static void CreateRotationZ(float radians, out Matrix result) { result = CreateRotationZ(radians); }
-        public static Matrix CreateFromAxisAngle(Vector3 axis, float angle) => new Matrix(S.Matrix4x4.CreateFromAxisAngle(axis.Num, angle));
         public static Matrix CreateFromQuaternion(Quaternion q) => new Matrix(S.Matrix4x4.CreateFromQuaternion(q.Num));
         public static Matrix CreateFromYawPitchRoll(float yaw, float pitch, float roll) =>
             new Matrix(S.Matrix4x4.CreateFromYawPitchRoll(yaw, pitch, roll));
@@ -51,23 +41,9 @@ namespace Microsoft.Xna.Framework
             new Matrix(S.Matrix4x4.CreateLookAt(cameraPosition.Num, cameraTarget.Num, cameraUpVector.Num));
         public static Matrix CreatePerspectiveFieldOfView(float fieldOfView, float aspectRatio, float nearPlaneDistance, float farPlaneDistance) =>
             new Matrix(S.Matrix4x4.CreatePerspectiveFieldOfView(fieldOfView, aspectRatio, nearPlaneDistance, farPlaneDistance));
-        public static Matrix CreateWorld(Vector3 position, Vector3 forward, Vector3 up) =>
-            new Matrix(S.Matrix4x4.CreateWorld(position.Num, forward.Num, up.Num));
         public static Matrix Invert(Matrix m) { S.Matrix4x4.Invert(m.Num, out var r); return new Matrix(r); }
-        public static void Invert(ref Matrix m, out Matrix result) { result = Invert(m); }
         public static Matrix Transpose(Matrix m) => new Matrix(S.Matrix4x4.Transpose(m.Num));
-        public static Matrix Multiply(Matrix a, Matrix b) => a * b;
-        public static void Multiply(ref Matrix a, ref Matrix b, out Matrix result) { result = a * b; }
-        public static Matrix Multiply(Matrix a, float s) => a * s;
 
         public static Matrix operator *(Matrix a, Matrix b) => new Matrix(a.Num * b.Num);
-        public static Matrix operator *(Matrix m, float s) => new Matrix(m.Num * s);
-        public static Matrix operator *(float s, Matrix m) => new Matrix(m.Num * s);
-        public static bool operator ==(Matrix a, Matrix b) => a.Num == b.Num;
-        public static bool operator !=(Matrix a, Matrix b) => !(a == b);
-        public bool Equals(Matrix other) => this == other;
-        public override bool Equals(object obj) => obj is Matrix m && this == m;
-        public override int GetHashCode() => Num.GetHashCode();
-        public override string ToString() => Num.ToString();
     }
 }

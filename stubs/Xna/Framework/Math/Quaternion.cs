@@ -5,16 +5,13 @@ using S = System.Numerics;
 namespace Microsoft.Xna.Framework
 {
     [Serializable]
-    public struct Quaternion : IEquatable<Quaternion>
+    public struct Quaternion
     {
         public float X, Y, Z, W;
         public Quaternion(float x, float y, float z, float w) { X = x; Y = y; Z = z; W = w; }
-        public Quaternion(Vector3 vectorPart, float scalarPart) : this(vectorPart.X, vectorPart.Y, vectorPart.Z, scalarPart) { }
         internal Quaternion(S.Quaternion q) : this(q.X, q.Y, q.Z, q.W) { }
         internal S.Quaternion Num => new S.Quaternion(X, Y, Z, W);
 
-        public static Quaternion Identity => new Quaternion(0f, 0f, 0f, 1f);
-        public float Length() => Num.Length();
         public void Normalize() { this = Normalize(this); }
         public static Quaternion Normalize(Quaternion q) => new Quaternion(S.Quaternion.Normalize(q.Num));
         public static Quaternion CreateFromAxisAngle(Vector3 axis, float angle) => new Quaternion(S.Quaternion.CreateFromAxisAngle(axis.Num, angle));
@@ -23,11 +20,5 @@ namespace Microsoft.Xna.Framework
 
         public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(a.Num * b.Num);
         public static Quaternion operator -(Quaternion q) => new Quaternion(-q.X, -q.Y, -q.Z, -q.W);
-        public static bool operator ==(Quaternion a, Quaternion b) => a.Num == b.Num;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-        public bool Equals(Quaternion other) => this == other;
-        public override bool Equals(object obj) => obj is Quaternion q && this == q;
-        public override int GetHashCode() => HashCode.Combine(X, Y, Z, W);
-        public override string ToString() => $"{{X:{X} Y:{Y} Z:{Z} W:{W}}}";
     }
 }

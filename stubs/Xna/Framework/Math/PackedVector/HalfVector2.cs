@@ -3,7 +3,7 @@ using System;
 
 namespace Microsoft.Xna.Framework.Graphics.PackedVector
 {
-    public struct HalfVector2 : IEquatable<HalfVector2>
+    public struct HalfVector2
     {
         uint packed;
         public HalfVector2(float x, float y) { packed = Pack(x) | (uint)Pack(y) << 16; }
@@ -13,11 +13,5 @@ namespace Microsoft.Xna.Framework.Graphics.PackedVector
 
         public uint PackedValue { get => packed; set => packed = value; }
         public Vector2 ToVector2() => new Vector2(Unpack(packed), Unpack(packed >> 16));
-        public static bool operator ==(HalfVector2 a, HalfVector2 b) => a.packed == b.packed;
-        public static bool operator !=(HalfVector2 a, HalfVector2 b) => a.packed != b.packed;
-        public bool Equals(HalfVector2 other) => packed == other.packed;
-        public override bool Equals(object obj) => obj is HalfVector2 h && packed == h.packed;
-        public override int GetHashCode() => packed.GetHashCode();
-        public override string ToString() => ToVector2().ToString();
     }
 }
