@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 // The stand-in keeps one input device and one screen: the tests run one at a time.
@@ -36,6 +39,40 @@ namespace Games.Tests
         {
             for (int i = 0; i < frames; i++)
                 game.Tick();
+        }
+
+        /// <summary>The last screen line printed: "frame N: item, item xK, ...".</summary>
+        public string LastFrame
+        {
+            get { return Trace.Split('\n').Last(line => line.StartsWith("frame ")); }
+        }
+
+        /// <summary>Steps the game frame by frame: each line printed, with the frame (counted from fromFrame) that printed it.</summary>
+        public List<KeyValuePair<int, string>> Play(Microsoft.Xna.Framework.Game game, int fromFrame, int toFrame)
+        {
+            List<KeyValuePair<int, string>> lines = new List<KeyValuePair<int, string>>();
+            for (int frame = fromFrame; frame <= toFrame; frame++)
+            {
+                int seen = output.GetStringBuilder().Length;
+                game.Tick();
+                foreach (string line in output.GetStringBuilder().ToString(seen, output.GetStringBuilder().Length - seen).Split('\n'))
+                    if (line.Length > 0)
+                        lines.Add(new KeyValuePair<int, string>(frame, line));
+            }
+            return lines;
+        }
+
+        /// <summary>The frames that printed exactly this line.</summary>
+        public static int[] FramesOf(List<KeyValuePair<int, string>> lines, string line)
+        {
+            return lines.Where(l => l.Value == line).Select(l => l.Key).ToArray();
+        }
+
+        /// <summary>How many of an item (a regex) a frame line draws: "item xN", "item" or none.</summary>
+        public static int Count(string frame, string item)
+        {
+            return Regex.Matches(frame, "(?:: |, )" + item + "(?: x(\\d+))?(?=,|$)")
+                .Cast<Match>().Sum(m => m.Groups[1].Success ? int.Parse(m.Groups[1].Value) : 1);
         }
 
         public void Dispose()

@@ -43,7 +43,7 @@ namespace Games.Tests
                 Assert.True(SpinWait.SpinUntil(() => GlidePlay.Field<bool>(loading, "loaded"), 20000));
                 run.Ticks(game, 1);
                 BreakerState breaker = Assert.IsType<BreakerState>(GlidePlay.Top(game));
-                Assert.Contains("Models/block", GlidePlay.LastFrame(run));
+                Assert.Contains("Models/block", run.LastFrame);
                 Assert.Equal(4, GlidePlay.Field<List<Block>>(breaker, "blockList").Count);
 
                 // the stick drives the mallet into the puck, which then keeps at least the level's speed
@@ -80,35 +80,40 @@ namespace Games.Tests
                 // level 1: four red blocks at x 22, y -7.5 to 7.5 (blocks 18 to 21)
                 blocks[19].SetType(BlockType.STRONG_3);
                 blocks[20].SetType(BlockType.PERMANENT);
-                Func<Block, float> shoot = block =>
+                Func<Block, float, int, float> shoot = (block, from, frames) =>
                 {
                     puck.ResetDynamics();
-                    puck.Position = new Vector2(block.physicsBody.Position.X - 6, block.physicsBody.Position.Y);
+                    puck.Position = new Vector2(block.physicsBody.Position.X - from, block.physicsBody.Position.Y);
                     puck.LinearVelocity = new Vector2(20, 0);
-                    run.Ticks(game, 3);
+                    run.Ticks(game, frames);
                     return puck.Position.X;
                 };
+
+                // pressed into the block through a frame's ten physics steps, the puck counts as one hit
+                shoot(blocks[19], 2, 1);
+                Assert.Equal(BlockType.STRONG_2, blocks[19].type);
+                blocks[19].SetType(BlockType.STRONG_3);
 
                 List<BlockType> worn = new List<BlockType>();
                 for (int i = 0; i < 3; i++)
                 {
-                    Assert.True(shoot(blocks[19]) < 22);
+                    Assert.True(shoot(blocks[19], 6, 3) < 22);
                     worn.Add(blocks[19].type);
                 }
                 Assert.Equal(new[] { BlockType.STRONG_2, BlockType.WHITE, BlockType.NONE }, worn);
                 Assert.DoesNotContain(blocks[19], list);
                 Assert.Equal(LevelManager.BLOCK_SCORE, GlidePlay.Field<int>(breaker, "score"));
 
-                shoot(blocks[18]);
+                shoot(blocks[18], 6, 3);
                 Assert.Equal(BlockType.NONE, blocks[18].type);
-                Assert.Contains("Textures/explode", GlidePlay.LastFrame(run));
-                shoot(blocks[20]);
+                Assert.Contains("Textures/explode", run.LastFrame);
+                shoot(blocks[20], 6, 3);
                 Assert.Equal(BlockType.PERMANENT, blocks[20].type);
                 Assert.Equal(2 * LevelManager.BLOCK_SCORE, GlidePlay.Field<int>(breaker, "score"));
                 Assert.Equal(new[] { blocks[20], blocks[21] }, list);
 
                 // a broken block no longer stops the puck
-                Assert.True(shoot(blocks[19]) > 24);
+                Assert.True(shoot(blocks[19], 6, 3) > 24);
             }
         }
 
@@ -172,7 +177,10 @@ namespace Games.Tests
 
                 run.Ticks(game, 2);
                 Assert.False(GlidePlay.Field<bool>(breaker, "paused"));
-                Assert.Contains("\"Quit\"", GlidePlay.LastFrame(run));
+                // the lives digits give way to the game-over letters; mallet and puck are gone
+                Assert.Contains("x7, Models/7-segment(segA segB segD segE segG), Models/7-segment(segB segC segD segF), Models/7-segment(segA segB segC segD segE segF segG), ", run.LastFrame);
+                Assert.DoesNotContain("malletModel", run.LastFrame);
+                Assert.Contains("\"Quit\"", run.LastFrame);
                 run.Ticks(game, 1);
                 Assert.IsNotType<BreakerState>(GlidePlay.Top(game));
             }

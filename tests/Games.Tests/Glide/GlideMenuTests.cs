@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Glide;
 using Microsoft.Xna.Framework.GamerServices;
@@ -18,23 +19,31 @@ namespace Games.Tests
                 .Sum(l => int.TryParse(l.Split(' ')[0], out int n) ? n : 1));
         }
 
-        private static string Frame(GameRun run)
-        {
-            return GlidePlay.LastFrame(run);
-        }
-
         [Fact]
-        public void StartShowsTheTitleSlidesWithTheFirstTrackAndASkipsToTheMainMenu()
+        public void StartShowsTheTitleSlidesAndTheLogoVideoWithTheFirstTrackThenTheMainMenu()
         {
-            using (GameRun run = new GameRun(GlidePlay.ToMainMenu))
+            using (GameRun run = new GameRun("A\n1\n"))
             using (Game1 game = new Game1())
             {
                 run.Ticks(game, 2);
                 Assert.StartsWith("sound track-1", run.Trace.TrimStart());
-                Assert.Contains("Textures/title", Frame(run));
-                run.Ticks(game, 2);
+                Assert.Contains("Textures/title", run.LastFrame);
+
+                // a slide fades in, stays and fades out, a second each; after the last slide, the logo for 4 s
+                BaseState title = GlidePlay.Top(game);
+                Func<int, int, string> after = (seconds, each) =>
+                {
+                    for (int i = 0; i < seconds; i++)
+                    {
+                        GlidePlay.Elapse(title, "timer", each);
+                        run.Ticks(game, 1);
+                    }
+                    return run.LastFrame;
+                };
+                Assert.Contains("Textures/farseer", after(3, 1000));
+                Assert.Contains("Videos/logo", after(3, 1000));
+                Assert.Matches("Textures/glide.*\"Local Game\".*\"Net Game\".*\"Puckbreaker\".*\"Instructions\".*\"Credits\".*\"Buy / Exit\"", after(1, 4000));
                 Assert.IsType<MainMenuState>(GlidePlay.Top(game));
-                Assert.Matches("Textures/glide.*\"Local Game\".*\"Net Game\".*\"Puckbreaker\".*\"Instructions\".*\"Credits\".*\"Buy / Exit\"", Frame(run));
             }
         }
 
@@ -62,13 +71,13 @@ namespace Games.Tests
             using (Game1 game = new Game1())
             {
                 Play(run, game, open);
-                Assert.Matches("\"Controls\".*Textures/instructions-1.*\"1 / 10\"", Frame(run));
+                Assert.Matches("\"Controls\".*Textures/instructions-1.*\"1 / 10\"", run.LastFrame);
                 Play(run, game, Right);
-                Assert.Matches("\"Basics\".*\"2 / 10\"", Frame(run));
+                Assert.Matches("\"Basics\".*\"2 / 10\"", run.LastFrame);
                 Play(run, game, Left + Left);
-                Assert.Matches("\"Puckbreaker\".*\"10 / 10\"", Frame(run));
+                Assert.Matches("\"Puckbreaker\".*\"10 / 10\"", run.LastFrame);
                 Play(run, game, Right);
-                Assert.Matches("\"Controls\".*\"1 / 10\"", Frame(run));
+                Assert.Matches("\"Controls\".*\"1 / 10\"", run.LastFrame);
                 Play(run, game, B);
                 Assert.IsType<MainMenuState>(GlidePlay.Top(game));
             }
@@ -82,7 +91,7 @@ namespace Games.Tests
             using (Game1 game = new Game1())
             {
                 Play(run, game, open);
-                Assert.Matches("Textures/glide.*Textures/credits-1", Frame(run));
+                Assert.Matches("Textures/glide.*Textures/credits-1", run.LastFrame);
                 Play(run, game, B);
                 Assert.IsType<MainMenuState>(GlidePlay.Top(game));
             }
@@ -96,7 +105,7 @@ namespace Games.Tests
             using (Game1 game = new Game1())
             {
                 Play(run, game, open);
-                Assert.Matches("\"Purchase\".*\"Exit\".*Textures/purchase", Frame(run));
+                Assert.Matches("\"Purchase\".*\"Exit\".*Textures/purchase", run.LastFrame);
                 Play(run, game, A);
                 Assert.Contains("message Marketplace", run.Trace);
                 Assert.True(Guide.IsTrialMode);
@@ -114,10 +123,10 @@ namespace Games.Tests
             using (Game1 game = new Game1())
             {
                 Play(run, game, open);
-                Assert.Matches("\"Net Game\".*\"New Live Game\".*\"Join Live Game\".*\"New Link Game\".*\"Join Link Game\"", Frame(run));
+                Assert.Matches("\"Net Game\".*\"New Live Game\".*\"Join Live Game\".*\"New Link Game\".*\"Join Link Game\"", run.LastFrame);
                 Play(run, game, A + B);
                 Assert.IsType<PurchaseMenuState>(GlidePlay.Top(game));
-                Assert.Matches("\"Purchase\".*\"Go Back\"", Frame(run));
+                Assert.Matches("\"Purchase\".*\"Go Back\"", run.LastFrame);
                 Play(run, game, Down + A);
                 Assert.IsType<MainMenuState>(GlidePlay.Top(game));
                 Play(run, game, A + Down + A);
@@ -138,8 +147,8 @@ namespace Games.Tests
                 {
                     Play(run, game, "2\n");
                     Assert.IsType<MainMenuState>(GlidePlay.Top(game));
-                    Assert.Contains("\"Exit\"", Frame(run));
-                    Assert.DoesNotContain("Buy / Exit", Frame(run));
+                    Assert.Contains("\"Exit\"", run.LastFrame);
+                    Assert.DoesNotContain("Buy / Exit", run.LastFrame);
                     Play(run, game, Up + Up + Up + Up + A + A);
                     Assert.Equal(GameType.LIVE, GlidePlay.Field<GameType>(GlidePlay.Top(game), "gameType"));
                     Play(run, game, "Back\n1\nBack\n1\n" + B + "A\n2\n");

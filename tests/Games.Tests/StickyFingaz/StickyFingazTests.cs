@@ -1,8 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using Microsoft.Xna.Framework;
 using StickyFingaz;
 using StickyFingaz.Handlers;
@@ -16,38 +14,6 @@ namespace Games.Tests
     public class StickyFingazTests
     {
         private const string Enemies = "(?:bunny|bear)";
-
-        /// <summary>Ticks the frames, one at a time: each printed line with the frame that printed it.</summary>
-        private static List<KeyValuePair<int, string>> Play(GameRun run, Game1 game, int fromFrame, int toFrame)
-        {
-            List<KeyValuePair<int, string>> lines = new List<KeyValuePair<int, string>>();
-            for (int frame = fromFrame; frame <= toFrame; frame++)
-            {
-                int seen = run.Trace.Length;
-                game.Tick();
-                foreach (string line in run.Trace.Substring(seen).Split('\n'))
-                    if (line.Length > 0)
-                        lines.Add(new KeyValuePair<int, string>(frame, line));
-            }
-            return lines;
-        }
-
-        private static int[] FramesOf(List<KeyValuePair<int, string>> lines, string line)
-        {
-            return lines.Where(l => l.Value == line).Select(l => l.Key).ToArray();
-        }
-
-        private static string LastFrame(GameRun run)
-        {
-            return run.Trace.Split('\n').Last(line => line.StartsWith("frame "));
-        }
-
-        /// <summary>How many of an item (a regex) the frame line draws: "item xN", "item" or none.</summary>
-        private static int Count(string frame, string item)
-        {
-            return Regex.Matches(frame, "(?:: |, )" + item + "(?: x(\\d+))?(?=,|$)")
-                .Cast<Match>().Sum(m => m.Groups[1].Success ? int.Parse(m.Groups[1].Value) : 1);
-        }
 
         private static List<Enemy> LevelEnemies(Game1 game)
         {
@@ -71,21 +37,21 @@ namespace Games.Tests
             using (GameRun run = new GameRun("2200\n"))
             using (Game1 game = new Game1())
             {
-                List<KeyValuePair<int, string>> lines = Play(run, game, 1, 1700);
+                List<KeyValuePair<int, string>> lines = run.Play(game, 1, 1700);
                 Assert.Equal("frame 1: background, bunny, bear, bunny, bear, bunny, player, CursorBlue",
                     lines.First(l => l.Value.StartsWith("frame ")).Value);
-                Assert.Equal(new[] { 1 }, FramesOf(lines, "sound happyloop"));
+                Assert.Equal(new[] { 1 }, GameRun.FramesOf(lines, "sound happyloop"));
                 float happyDistance = MeanDistanceToPlayer(game);
 
-                lines.AddRange(Play(run, game, 1701, 1800));
+                lines.AddRange(run.Play(game, 1701, 1800));
                 float scaryDistance = MeanDistanceToPlayer(game);
-                lines.AddRange(Play(run, game, 1801, 2099));
+                lines.AddRange(run.Play(game, 1801, 2099));
                 float insaneDistance = MeanDistanceToPlayer(game);
-                lines.AddRange(Play(run, game, 2100, 2200));
+                lines.AddRange(run.Play(game, 2100, 2200));
 
                 // 28 s happy, 2 s fade, 5 s scary at 60 frames a second (to a frame: a step is 1/60 s rounded)
-                int grunt = FramesOf(lines, "sound grunt").Single(), scary = FramesOf(lines, "sound scaryloop").Single();
-                int[] happy = FramesOf(lines, "sound happyloop");
+                int grunt = GameRun.FramesOf(lines, "sound grunt").Single(), scary = GameRun.FramesOf(lines, "sound scaryloop").Single();
+                int[] happy = GameRun.FramesOf(lines, "sound happyloop");
                 Assert.InRange(grunt, 1680, 1681);
                 Assert.InRange(scary - grunt, 120, 121);
                 Assert.Equal(2, happy.Length);
@@ -97,7 +63,7 @@ namespace Games.Tests
                 string happyAgain = lines.Last(l => l.Value.StartsWith("frame ")).Value;
                 Assert.StartsWith("frame " + happy[1] + ": background, ", happyAgain);
                 Assert.DoesNotContain("overlay", happyAgain);
-                Assert.Equal(10, Count(happyAgain, Enemies));
+                Assert.Equal(10, GameRun.Count(happyAgain, Enemies));
 
                 // a voice every 5 to 10 s from the first frame on
                 int voices = lines.Count(l => l.Value.StartsWith("sound sf voice "));
@@ -118,9 +84,9 @@ namespace Games.Tests
                 Assert.DoesNotContain("Arm", run.Trace);
 
                 run.Ticks(game, 1);
-                Assert.Equal("frame 31: background, bunny, bear, bunny, bear, bunny, ArmBlueHand, ArmBlueMid, ArmBlueStart, player, CursorBlue, CursorRed", LastFrame(run));
+                Assert.Equal("frame 31: background, bunny, bear, bunny, bear, bunny, ArmBlueHand, ArmBlueMid, ArmBlueStart, player, CursorBlue, CursorRed", run.LastFrame);
                 run.Ticks(game, 21);
-                Assert.Contains("ArmRedHand, ArmRedMid, ArmRedStart", LastFrame(run));
+                Assert.Contains("ArmRedHand, ArmRedMid, ArmRedStart", run.LastFrame);
 
                 // both arms pull: toward (550, 300), then (250, 300)
                 run.Ticks(game, 60);
@@ -132,44 +98,35 @@ namespace Games.Tests
                 run.Ticks(game, 31 + 240 - 112);
                 Assert.InRange(HandAlpha(game), 120, 130);
                 run.Ticks(game, 298 - 240);
-                Assert.Contains("ArmBlueHand", LastFrame(run));
+                Assert.Contains("ArmBlueHand", run.LastFrame);
                 run.Ticks(game, 2);
-                Assert.DoesNotContain("ArmBlue", LastFrame(run));
-                Assert.Contains("ArmRedHand", LastFrame(run));
+                Assert.DoesNotContain("ArmBlue", run.LastFrame);
+                Assert.Contains("ArmRedHand", run.LastFrame);
                 run.Ticks(game, 21);
-                Assert.DoesNotContain("Arm", LastFrame(run));
+                Assert.DoesNotContain("Arm", run.LastFrame);
             }
         }
 
         [Fact]
-        public void ArmReachingAnEnemySlapsItAwayAndFadesWithinASecond()
-        {
-            // 36 frames up: the cursor is on the bear at (400, 120)
-            using (GameRun run = new GameRun("36 LeftThumb=0,1\n1 A\n100\n"))
-            using (Game1 game = new Game1())
-            {
-                run.Ticks(game, 37);
-                Assert.Equal("frame 37: background, bunny x2, bear, bunny, ArmBlueHand, ArmBlueMid, ArmBlueStart, player, CursorBlue", LastFrame(run));
-                Assert.Equal(4, LevelEnemies(game).Count);
-                run.Ticks(game, 59);
-                Assert.Contains("ArmBlueHand", LastFrame(run));
-                run.Ticks(game, 2);
-                Assert.DoesNotContain("Arm", LastFrame(run));
-            }
-        }
-
-        [Fact]
-        public void ArmHitsAnEnemyOnlyWithin64OfIt()
+        public void ArmReachingWithin64OfAnEnemySlapsItAwayAndFadesWithinASecond()
         {
             // 5 px a frame up from (400, 300) toward the bear at (400, 120): 23 frames leave 65 px, 24 leave 60
-            foreach (int frames in new[] { 23, 24 })
+            using (GameRun run = new GameRun("23 LeftThumb=0,1\n1 A\n10\n"))
+            using (Game1 game = new Game1())
             {
-                using (GameRun run = new GameRun(frames + " LeftThumb=0,1\n1 A\n10\n"))
-                using (Game1 game = new Game1())
-                {
-                    run.Ticks(game, frames + 1);
-                    Assert.Equal(frames == 24 ? 1 : 2, Count(LastFrame(run), "bear"));
-                }
+                run.Ticks(game, 24);
+                Assert.Equal(2, GameRun.Count(run.LastFrame, "bear"));
+            }
+            using (GameRun run = new GameRun("24 LeftThumb=0,1\n1 A\n100\n"))
+            using (Game1 game = new Game1())
+            {
+                run.Ticks(game, 25);
+                Assert.Equal("frame 25: background, bunny x2, bear, bunny, ArmBlueHand, ArmBlueMid, ArmBlueStart, player, CursorBlue", run.LastFrame);
+                Assert.Equal(4, LevelEnemies(game).Count);
+                run.Ticks(game, 59);
+                Assert.Contains("ArmBlueHand", run.LastFrame);
+                run.Ticks(game, 2);
+                Assert.DoesNotContain("Arm", run.LastFrame);
             }
         }
     }

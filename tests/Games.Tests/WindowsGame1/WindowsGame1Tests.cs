@@ -38,33 +38,6 @@ namespace Games.Tests
                 .Select(g => (Body)g.GetType().GetProperty("Body").GetValue(g)).ToList();
         }
 
-        private static string LastFrame(GameRun run)
-        {
-            return run.Trace.Split('\n').Last(line => line.StartsWith("frame "));
-        }
-
-        /// <summary>How many of an item (a regex) the frame line draws: "item xN", "item" or none.</summary>
-        private static int Count(string frame, string item)
-        {
-            return Regex.Matches(frame, "(?:: |, )" + item + "(?: x(\\d+))?(?=,|$)")
-                .Cast<Match>().Sum(m => m.Groups[1].Success ? int.Parse(m.Groups[1].Value) : 1);
-        }
-
-        /// <summary>Ticks up to the given frame, one at a time: the frame at which each printed line first appeared.</summary>
-        private static Dictionary<string, int> Play(GameRun run, Game1 game, int fromFrame, int toFrame)
-        {
-            Dictionary<string, int> first = new Dictionary<string, int>();
-            for (int frame = fromFrame; frame <= toFrame; frame++)
-            {
-                int seen = run.Trace.Length;
-                game.Tick();
-                foreach (string line in run.Trace.Substring(seen).Split('\n'))
-                    if (line.Length > 0 && !first.ContainsKey(line))
-                        first[line] = frame;
-            }
-            return first;
-        }
-
         [Fact]
         public void TitleClicksThroughInstructionsToPlay_SpaceStartsPlay()
         {
@@ -96,18 +69,18 @@ namespace Games.Tests
                 {
                     run.Ticks(game, 98);
                     Assert.Contains("sound SFX/Release02", run.Trace);
-                    Assert.Equal(1, Count(LastFrame(run), Objects));
+                    Assert.Equal(1, GameRun.Count(run.LastFrame, Objects));
 
                     // the timer's second ends on frames 67, 127, ...: a new object hangs on the chain
                     run.Ticks(game, 126 - 99);
-                    Assert.Equal(1, Count(LastFrame(run), Objects));
+                    Assert.Equal(1, GameRun.Count(run.LastFrame, Objects));
                     run.Ticks(game, 1);
-                    Assert.Equal(2, Count(LastFrame(run), Objects));
+                    Assert.Equal(2, GameRun.Count(run.LastFrame, Objects));
 
                     // swung by A it lands beside the people; by D on them, and they are removed with a scream
                     run.Ticks(game, 300);
                     bool hit = keys.Contains("D");
-                    Assert.Equal(hit, Count(LastFrame(run), "Textures/human") < 20);
+                    Assert.Equal(hit, GameRun.Count(run.LastFrame, "Textures/human") < 20);
                     Assert.Equal(hit, Regex.IsMatch(run.Trace, "sound SFX/Sc?reams?\\w+"));
                 }
             }
@@ -133,15 +106,15 @@ namespace Games.Tests
             using (Game1 game = NewGame(run))
             {
                 run.Ticks(game, 7);
-                Assert.Equal(2, Count(LastFrame(run), "Textures/fireball"));
+                Assert.Equal(2, GameRun.Count(run.LastFrame, "Textures/fireball"));
                 List<Body> pair = Fireballs(game);
                 Assert.True(pair[0].Position.X < 100 && pair[1].Position.X > 700);
 
                 run.Ticks(game, 19);
-                Assert.Equal(40, Count(LastFrame(run), "Textures/fireball"));
-                Assert.Equal(20, Count(LastFrame(run), "Textures/human"));
+                Assert.Equal(40, GameRun.Count(run.LastFrame, "Textures/fireball"));
+                Assert.Equal(20, GameRun.Count(run.LastFrame, "Textures/human"));
                 run.Ticks(game, 100);
-                Assert.True(Count(LastFrame(run), "Textures/human") < 20, LastFrame(run));
+                Assert.True(GameRun.Count(run.LastFrame, "Textures/human") < 20, run.LastFrame);
                 Assert.Matches("sound SFX/Sc?reams?\\w+", run.Trace);
             }
         }
@@ -152,18 +125,17 @@ namespace Games.Tests
             using (GameRun run = new GameRun(StartWithSpace + "4200\n"))
             using (Game1 game = NewGame(run))
             {
-                Dictionary<string, int> at = Play(run, game, 2, 4200);
+                List<KeyValuePair<int, string>> lines = run.Play(game, 2, 4200);
 
                 // a second of the timer is 60 frames; play's first update is frame 8
                 Assert.Equal(new[] { 8, 8 + 15 * 60, 8 + 30 * 60, 8 + 45 * 60, 8 + 50 * 60, 8 + 60 * 60 },
-                    new[] { "60", "45", "30", "15", "10", "01" }.Select(s => at["sound SFX/" + s + "seconds"]).ToArray());
-                int end = at.First(l => l.Key.Contains("\"End of Game!\"")).Value;
+                    new[] { "60", "45", "30", "15", "10", "01" }.Select(s => GameRun.FramesOf(lines, "sound SFX/" + s + "seconds").Single()).ToArray());
+                int end = lines.First(l => l.Value.Contains("\"End of Game!\"")).Key;
                 Assert.Equal(8 + 61 * 60 - 1, end);
-                Assert.Contains(at, l => l.Value == end + 60 && Count(l.Key, "Textures/fireball") == 8);
-                int fail = at.First(l => l.Key.Contains(": Textures/fail")).Value;
+                Assert.Contains(lines, l => l.Key == end + 60 && GameRun.Count(l.Value, "Textures/fireball") == 8);
+                int fail = lines.First(l => l.Value.Contains(": Textures/fail")).Key;
                 Assert.Equal(end + 6 * 60, fail);
-                Assert.Equal(fail + 1, at["sound Music/Game Jam Ending lost"]);
-                Assert.Single(Regex.Matches(run.Trace, "sound Music/Game Jam Ending lost"));
+                Assert.Equal(new[] { fail + 1 }, GameRun.FramesOf(lines, "sound Music/Game Jam Ending lost"));
             }
         }
 
@@ -173,11 +145,12 @@ namespace Games.Tests
             using (GameRun run = new GameRun(StartWithSpace + "20 Key.Space\n600\n"))
             using (Game1 game = NewGame(run))
             {
-                Dictionary<string, int> at = Play(run, game, 2, 600);
-                int gone = at.First(l => l.Value > 8 && l.Key.Contains(": Textures/inGameBackground") && Count(l.Key, "Textures/human") == 0).Value;
+                List<KeyValuePair<int, string>> lines = run.Play(game, 2, 600);
+                int gone = lines.First(l => l.Key > 8 && l.Value.Contains(": Textures/inGameBackground") && GameRun.Count(l.Value, "Textures/human") == 0).Key;
                 Assert.True(gone < 8 + 61 * 60);
-                Assert.Equal(gone + 1, at.First(l => l.Key.Contains(": Textures/fail")).Value);
-                Assert.Single(Regex.Matches(run.Trace, "sound Music/Game Jam Ending lost"));
+                int fail = lines.First(l => l.Value.Contains(": Textures/fail")).Key;
+                Assert.Equal(gone + 1, fail);
+                Assert.Equal(new[] { fail + 1 }, GameRun.FramesOf(lines, "sound Music/Game Jam Ending lost"));
             }
         }
 
