@@ -58,7 +58,7 @@ namespace WindowsGame1
 
         bool gameOver = false;
         int prevTimeLeft = 0;
-        bool lostMusicStarted = false;
+        bool endMusicStarted = false;
 
         // music and sfx instances (for things lasting longer than a frame)
         SoundEffectInstance inGameMusicInstance;
@@ -331,11 +331,11 @@ namespace WindowsGame1
                     }
                     break;
                 case 3:
-                    if (lostMusicStarted)
+                    if (endMusicStarted)
                         break;
-                    lostMusicStarted = true;
+                    endMusicStarted = true;
                     inGameMusicInstance.Stop();
-                    inGameMusicInstance = music.lost.Play(1, 0, 0, false);
+                    inGameMusicInstance = (currentListOfHumans.Count == 0 ? music.winning : music.lost).Play(1, 0, 0, false);
                     break;
                
             }
@@ -778,7 +778,7 @@ namespace WindowsGame1
                     break;
 
                 case 3:
-                    spriteBatch.Draw(fail, backgroundRect, Color.White);
+                    spriteBatch.Draw(currentListOfHumans.Count == 0 ? win : fail, backgroundRect, Color.White);
                     break;
             }
 

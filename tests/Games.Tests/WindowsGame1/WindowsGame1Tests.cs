@@ -140,7 +140,7 @@ namespace Games.Tests
         }
 
         [Fact]
-        public void FailScreenComesAtOnceWhenEveryPersonIsGone()
+        public void WinScreenAndWinningMusicOnceComeAtOnceWhenEveryPersonIsGone()
         {
             using (GameRun run = new GameRun(StartWithSpace + "20 Key.Space\n600\n"))
             using (Game1 game = NewGame(run))
@@ -148,9 +148,11 @@ namespace Games.Tests
                 List<KeyValuePair<int, string>> lines = run.Play(game, 2, 600);
                 int gone = lines.First(l => l.Key > 8 && l.Value.Contains(": Textures/inGameBackground") && GameRun.Count(l.Value, "Textures/human") == 0).Key;
                 Assert.True(gone < 8 + 61 * 60);
-                int fail = lines.First(l => l.Value.Contains(": Textures/fail")).Key;
-                Assert.Equal(gone + 1, fail);
-                Assert.Equal(new[] { fail + 1 }, GameRun.FramesOf(lines, "sound Music/Game Jam Ending lost"));
+                int win = lines.First(l => l.Value.Contains(": Textures/win")).Key;
+                Assert.Equal(gone + 1, win);
+                Assert.DoesNotContain(lines, l => l.Value.Contains(": Textures/fail"));
+                Assert.Equal(new[] { win + 1 }, GameRun.FramesOf(lines, "sound Music/TREX - winning"));
+                Assert.Empty(GameRun.FramesOf(lines, "sound Music/Game Jam Ending lost"));
             }
         }
 
