@@ -651,6 +651,7 @@ namespace Glide
 				        	, new Vector3(0.0f, 0, 1.8f), asset);
                     break;
 		    }
+            puck.physicsBody.Position = new Vector2(0, 0);
             timer.Start();
             timerState = TimerState.GAME_END;
 		}

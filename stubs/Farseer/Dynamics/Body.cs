@@ -35,8 +35,8 @@ namespace FarseerGames.FarseerPhysics.Dynamics
 
         public void ResetDynamics()
         {
-            LinearVelocity = Vector2.Zero;
-            AngularVelocity = 0;
+            LinearVelocity = v0 = Vector2.Zero;
+            AngularVelocity = w0 = 0;
             force = Vector2.Zero;
             torque = 0;
         }
