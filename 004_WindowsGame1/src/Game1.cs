@@ -326,6 +326,9 @@ namespace WindowsGame1
                     inGameMusicInstance.Stop();
                     if (currentListOfBOs.Count > 0 && gameOver != true)
                     {
+                        _physicsSimulator.Remove(linearSpring);
+                        _physicsSimulator.Remove(currentListOfBOs[currentListOfBOs.Count - 1]._geom);
+                        _physicsSimulator.Remove(currentListOfBOs[currentListOfBOs.Count - 1].Body);
                         currentListOfBOs.RemoveAt(currentListOfBOs.Count - 1);
                         gameOver = true;
                     }
@@ -588,6 +591,7 @@ namespace WindowsGame1
             {      
                 _physicsSimulator.Remove(geom1.Body);
                 _physicsSimulator.Remove(geom1);
+                currentListOfProjectiles.RemoveAll(g => g._geom == geom1);
             }
                       
           //  geom is a wall (feels hackish...) return false

@@ -157,20 +157,19 @@ namespace Games.Tests
         }
 
         [Fact]
-        public void FireballLandingOnTheFloorIsTakenOutOfThePhysics()
+        public void FireballLandingOnTheFloorIsTakenOutOfThePhysicsAndTheScreen()
         {
             using (GameRun run = new GameRun(StartWithSpace + "10 Key.Space\n600\n"))
             using (Game1 game = NewGame(run))
             {
+                run.Ticks(game, 18);
+                Assert.Equal(20, Fireballs(game).Count);
                 run.Ticks(game, 500);
-                List<Body> fireballs = Fireballs(game);
-                Microsoft.Xna.Framework.Vector2[] before = fireballs.Select(b => b.Position).ToArray();
-                run.Ticks(game, 60);
-                // those on the floor (top at y 600, between the screen's sides) no longer move; the others fell past its ends
-                List<int> onFloor = Enumerable.Range(0, fireballs.Count).Where(i => before[i].Y < 600 && before[i].X > 0 && before[i].X < 800).ToList();
-                Assert.NotEmpty(onFloor);
-                Assert.All(onFloor, i => Assert.Equal(before[i], fireballs[i].Position));
-                Assert.All(Enumerable.Range(0, fireballs.Count).Except(onFloor), i => Assert.True(before[i].Y > 600));
+                // those that landed on the floor (top at y 600, between the screen's sides) are gone; the others fell past its ends
+                List<Body> left = Fireballs(game);
+                Assert.InRange(left.Count, 1, 19);
+                Assert.Equal(left.Count, GameRun.Count(run.LastFrame, "Textures/fireball"));
+                Assert.All(left, b => Assert.True(b.Position.Y > 600 && (b.Position.X < 0 || b.Position.X > 800), b.Position.ToString()));
             }
         }
     }
