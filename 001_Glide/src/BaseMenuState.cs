@@ -165,7 +165,7 @@ namespace Glide
 
                 // make sure the stencil is enabled
                 graphics.GraphicsDevice.RenderState.StencilEnable       = true;
-                graphics.GraphicsDevice.RenderState.ColorWriteChannels  = ColorWriteChannels.All;
+                graphics.GraphicsDevice.RenderState.ColorWriteChannels  = ColorWriteChannels.None;
                 graphics.GraphicsDevice.RenderState.ReferenceStencil    = 0;
                 graphics.GraphicsDevice.RenderState.StencilFunction     = CompareFunction.Equal;
                 graphics.GraphicsDevice.RenderState.StencilPass         = StencilOperation.IncrementSaturation;

@@ -551,7 +551,7 @@ namespace Glide
                 // everywhere at first.
                 graphics.GraphicsDevice.Clear(ClearOptions.Stencil, Constants.BACKGROUND_COLOR, 0, 0);
                 graphics.GraphicsDevice.RenderState.StencilEnable = true;
-                graphics.GraphicsDevice.RenderState.ColorWriteChannels = ColorWriteChannels.All;
+                graphics.GraphicsDevice.RenderState.ColorWriteChannels = ColorWriteChannels.None;
                 graphics.GraphicsDevice.RenderState.ReferenceStencil = 0;
                 graphics.GraphicsDevice.RenderState.StencilFunction = CompareFunction.Equal;
                 // Each surface pixel drawn raises its stencil value to 1, marking where

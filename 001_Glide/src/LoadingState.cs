@@ -126,10 +126,7 @@ namespace Glide
 
                 graphics.GraphicsDevice.RenderState.StencilEnable = true;
 
-                graphics.GraphicsDevice.RenderState.ColorWriteChannels = ColorWriteChannels.Red
-                    | ColorWriteChannels.Green
-                    | ColorWriteChannels.Blue
-                    | ColorWriteChannels.Alpha;
+                graphics.GraphicsDevice.RenderState.ColorWriteChannels = ColorWriteChannels.None;
                 graphics.GraphicsDevice.RenderState.ReferenceStencil = 0;
                 graphics.GraphicsDevice.RenderState.StencilFunction = CompareFunction.Equal;
                 // Each surface pixel that passes the tests raises its stencil value from 0 to 1,

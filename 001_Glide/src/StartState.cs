@@ -59,8 +59,7 @@ namespace Glide
                 graphics.GraphicsDevice.Clear(ClearOptions.Stencil, Constants.BACKGROUND_COLOR, 0, 0);
                 graphics.GraphicsDevice.RenderState.StencilEnable = true;
 
-                graphics.GraphicsDevice.RenderState.ColorWriteChannels = ColorWriteChannels.Red |
-                    ColorWriteChannels.Green | ColorWriteChannels.Blue | ColorWriteChannels.Alpha;
+                graphics.GraphicsDevice.RenderState.ColorWriteChannels = ColorWriteChannels.None;
                 graphics.GraphicsDevice.RenderState.ReferenceStencil = 0;
                 graphics.GraphicsDevice.RenderState.StencilFunction = CompareFunction.Equal;
                 graphics.GraphicsDevice.RenderState.StencilPass = StencilOperation.IncrementSaturation;

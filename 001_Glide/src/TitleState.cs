@@ -109,7 +109,7 @@ namespace Glide
 
                 // Setup the stencil operation for writing only where it touches the cursor
                 graphics.GraphicsDevice.RenderState.StencilEnable = true;
-                graphics.GraphicsDevice.RenderState.ColorWriteChannels = ColorWriteChannels.All;
+                graphics.GraphicsDevice.RenderState.ColorWriteChannels = ColorWriteChannels.None;
                 graphics.GraphicsDevice.RenderState.ReferenceStencil = 0;
                 graphics.GraphicsDevice.RenderState.StencilFunction = CompareFunction.Less;
                 graphics.GraphicsDevice.RenderState.StencilPass = StencilOperation.Increment;

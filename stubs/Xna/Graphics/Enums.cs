@@ -8,7 +8,7 @@ namespace Microsoft.Xna.Framework.Graphics
     public enum BlendFunction { Add = 1 }
     [Flags] public enum BufferUsage { None = 0, WriteOnly = 8, Points = 64 }
     [Flags] public enum ClearOptions { Target = 1, DepthBuffer = 2, Stencil = 4 }
-    [Flags] public enum ColorWriteChannels { Red = 1, Green = 2, Blue = 4, Alpha = 8, All = 15 }
+    [Flags] public enum ColorWriteChannels { None = 0, Red = 1, Green = 2, Blue = 4, Alpha = 8, All = 15 }
     public enum CompareFunction { Less = 2, Equal, LessEqual, Greater, Always = 8 }
     public enum CullMode { CullClockwiseFace = 2, CullCounterClockwiseFace }
     public enum DepthFormat { Unknown = -1, Depth24Stencil8 = 48 }
