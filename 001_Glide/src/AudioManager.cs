@@ -2,7 +2,7 @@
  * Plays sound effects and background music from the XACT engine, wave bank and sound bank loaded
  * in Initialize, which must run before any play call. All music goes through the single music cue:
  * StartMusic plays the current playlist entry. Update pumps the engine each frame and, whenever
- * that cue has stopped, starts the next entry, wrapping to the first.
+ * that cue has stopped, starts the next entry, wrapping to the first, until StopMusic is called.
  */
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -22,6 +22,7 @@ namespace Glide
         /// </summary>
         string[] cues;
         int currentTrack;
+        bool musicStopped;
 
         public AudioManager(Game game)
             : base(game)
@@ -49,11 +50,21 @@ namespace Glide
         }
         public void StartMusic()
         {
+            if (music != null)
+            {
+                music.Dispose();
+            }
+            musicStopped = false;
             music = sounds.GetCue(cues[currentTrack]);
             music.Play();
         }
         public void PlayMusic(string musicName)
         {
+            if (music != null)
+            {
+                music.Dispose();
+            }
+            musicStopped = false;
             music = sounds.GetCue(musicName);
             music.Play();
         }
@@ -70,16 +81,17 @@ namespace Glide
         public void StopMusic()
         {
             music.Stop(AudioStopOptions.AsAuthored);
+            musicStopped = true;
         }
 
         public override void Update(GameTime gameTime)
         {
             audio.Update();
 
-            // Any stopped cue makes the playlist move on, including one started by PlayMusic or
-            // stopped by StopMusic. In trial mode tracks advance only while currentTrack is below
-            // 2, so tracks 0, 1 and 2 play once and the music then stays stopped.
-            if (music != null && music.IsStopped)
+            // A cue that has ended makes the playlist move on, including one started by PlayMusic;
+            // one stopped by StopMusic stays stopped. In trial mode tracks advance only while
+            // currentTrack is below 2, so tracks 0, 1 and 2 play once and the music then stays stopped.
+            if (music != null && music.IsStopped && !musicStopped)
             {
                 if (!Guide.IsTrialMode || currentTrack < 2)
                 {

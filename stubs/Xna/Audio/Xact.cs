@@ -69,7 +69,7 @@ namespace Microsoft.Xna.Framework.Audio
         }
     }
 
-    public sealed class Cue
+    public sealed class Cue : IDisposable
     {
         private enum CueState { Prepared, Playing, Paused, Stopped }
 
@@ -105,6 +105,12 @@ namespace Microsoft.Xna.Framework.Audio
         }
 
         public void Stop(AudioStopOptions options)
+        {
+            state = CueState.Stopped;
+        }
+
+        /// <summary>Releases the cue; one still playing stops.</summary>
+        public void Dispose()
         {
             state = CueState.Stopped;
         }

@@ -112,6 +112,9 @@ namespace Games.Tests
                 Assert.IsType<PurchaseMenuState>(GlidePlay.Top(game));
                 Play(run, game, Down + "A\n2\n");
                 Assert.EndsWith("exit", run.Trace.TrimEnd());
+                // the music stopped at the exit stays stopped
+                run.Ticks(game, 1);
+                Assert.EndsWith("exit", run.Trace.TrimEnd());
             }
         }
 
