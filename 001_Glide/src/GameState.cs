@@ -134,7 +134,7 @@ namespace Glide
             //Player ticker initialization
             players = new Player[Constants.MAX_PLAYERS];
             //score tracking
-            lastScored = 0;
+            lastScored = -1;
             currentTime = 0;
             playerCount = 0;
             leftPlayerCount = 0;
@@ -908,7 +908,7 @@ namespace Glide
                 }
             }
             //Update local networking input
-            currentTime = gameTime.TotalGameTime.Seconds;
+            currentTime = (int)gameTime.TotalGameTime.TotalSeconds;
             switch(timerState)
             {
 				//Game start
@@ -1105,6 +1105,7 @@ namespace Glide
                                 for (int lp = 0; lp < Constants.MAX_PLAYERS; lp++)
                                 {
                                     byte rMalletId = packetReader.ReadByte();
+                                    bool rMalletFound = false;
                                     for (int rp = 0; rp < Constants.MAX_PLAYERS; rp++)
                                     {
                                         if (players[rp] != null && players[rp].id == rMalletId)
@@ -1114,8 +1115,15 @@ namespace Glide
                                             packedVector.PackedValue = packetReader.ReadUInt32();
                                             players[rp].physicsBody.LinearVelocity = packedVector.ToVector2();
                                             lastLinV[rp] = players[rp].physicsBody.LinearVelocity;
+                                            rMalletFound = true;
                                             break;
                                         }
+                                    }
+                                    //An empty slot or an unknown mallet still carries its two packed values
+                                    if (!rMalletFound)
+                                    {
+                                        packetReader.ReadUInt32();
+                                        packetReader.ReadUInt32();
                                     }
                                 }
                                 break;   
@@ -1307,6 +1315,7 @@ namespace Glide
                 {
                     session.Dispose();
                 }
+                return;
             }
 
             //Y resets puck if playing alone

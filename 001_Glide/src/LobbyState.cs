@@ -253,7 +253,7 @@ namespace Glide
 
         void NSGamerLeft(object sender, GamerLeftEventArgs e)
         {
-            if (!e.Gamer.Session.IsHost && !hostQuit)
+            if (!e.Gamer.IsHost && !hostQuit)
             {
                 displayText1 = new MenuOption(asset.LoadModel(12), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, e.Gamer.Gamertag, true, Color.Green), new Vector3(0, 0, -1.2f), asset);
                 displayText2 = new MenuOption(asset.LoadModel(12), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "left game", true, Color.Green), new Vector3(0, 0, 1.4f), asset);
@@ -671,7 +671,7 @@ namespace Glide
                 }
             }
 
-            if (session.IsHost && session.IsEveryoneReady && session.SessionState == NetworkSessionState.Lobby)
+            if (!session.IsDisposed && session.IsHost && session.IsEveryoneReady && session.SessionState == NetworkSessionState.Lobby)
             {
                 if (session.SessionType != NetworkSessionType.Local || session.LocalGamers.Count != 1)
                 {
@@ -732,6 +732,7 @@ namespace Glide
             {
                 SetPresence(GamerPresenceMode.StoryMode);
                 session.Dispose();
+                return;
             }
 
             for (int i = 0; i < 4; i++)
