@@ -622,6 +622,7 @@ namespace Glide
                                             break;
                                     }
 
+                                    sessions.Dispose();
                                     parent.Pop();
                                     parent.Push(new LobbyState(parent,
                                         networkSession,
@@ -677,6 +678,7 @@ namespace Glide
         private void UpdatePreview()
         {
             currentPuckType = (PuckType)sessions[currentMenu].SessionProperties[2].Value;
+            surfaceType = (NSSurfaceType)sessions[currentMenu].SessionProperties[6].Value;
             switch (currentPuckType)
             {
                 case PuckType.ROUND:
@@ -727,7 +729,6 @@ namespace Glide
                     gameCount = 7;
                     break;
             }
-            surfaceType = (NSSurfaceType)sessions[currentMenu].SessionProperties[6].Value;
         }
 
         private void RetrieveGames()

@@ -120,6 +120,10 @@ namespace Glide
                             // Set a color to glow
                             b.EmissiveColor = glowColor;
                         }
+                        else
+                        {
+                            b.EmissiveColor = Vector3.Zero;
+                        }
 
                     // The view matrix contains the camera position in different format.
                     b.View = viewMatrix;

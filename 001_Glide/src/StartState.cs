@@ -164,6 +164,7 @@ namespace Glide
                     currentGamepadState[i].IsButtonDown(Buttons.X) ||
                     currentGamepadState[i].IsButtonDown(Buttons.Y))
                 {
+                    timer.Reset();
                     parent.Push(new TitleState(parent));
                     return;
                 }

@@ -63,6 +63,7 @@ namespace Glide
                 spriteBatch.DrawString(font, text, new Vector2(0, height / 2f), color, 0f,
                     new Vector2(0, font.MeasureString(text).Y / 2), scale, SpriteEffects.None, 0);
             spriteBatch.End();
+            spriteBatch.Dispose();
             
             Game.GraphicsDevice.SetRenderTarget(0, oldTarget as RenderTarget2D);
             return textTarget.GetTexture();
