@@ -42,7 +42,7 @@ namespace Glide
         /// Set by the worker thread after breaker is assigned, and read by Update on the game
         /// thread.
         /// </summary>
-        private volatile bool loaded;                            //Has it been loaded?
+        private volatile bool loaded;                   //Has it been loaded?
         private BreakerState breaker;                   //The state to load.
         /// <summary>
         /// A loading screen.
