@@ -43,21 +43,21 @@ namespace Glide
                                                           parent.Game.GraphicsDevice.Viewport.AspectRatio,
                                                           Constants.MIN_VIEWING_DEPTH, Constants.MAX_VIEWING_DEPTH);
 
-            cursor = new MalletModel(asset.LoadModel(11),
+            cursor = new MalletModel(asset.LoadModel(AssetManager.ASSET_MALLET),
                                      Constants.PLAYER_COLOR[0]);            
 
-            table = new TableModel(asset.LoadModel(7),
-                                   asset.LoadModel(5),
-                                   asset.LoadModel(3),
-                                   asset.LoadTexture(16),
-                                   asset.LoadTexture(14),
+            table = new TableModel(asset.LoadModel(AssetManager.ASSET_TABLE),
+                                   asset.LoadModel(AssetManager.ASSET_RAIL_SCORE),
+                                   asset.LoadModel(AssetManager.ASSET_SHIELD_SMALL),
+                                   asset.LoadTexture(AssetManager.ASSET_TABLE_TEXTURE),
+                                   asset.LoadTexture(AssetManager.ASSET_SURFACE_WHITE),
                                    Constants.TABLE_COLOR, Constants.RAIL_COLOR, projMatrix);
 
-            surface = asset.LoadModel(8);
+            surface = asset.LoadModel(AssetManager.ASSET_SURFACE);
 
-            surfaceTexture = asset.LoadTexture(14);
+            surfaceTexture = asset.LoadTexture(AssetManager.ASSET_SURFACE_WHITE);
             
-            room = new Room(asset.LoadModel(9),
+            room = new Room(asset.LoadModel(AssetManager.ASSET_ROOM),
                             Constants.ROOM_COLOR,
                             Vector3.Zero);
                         
@@ -88,38 +88,38 @@ namespace Glide
         /// </summary>
         protected virtual void CreateMenu()
         {
-            menuTitle   = new MenuOption(asset.LoadModel(12),
+            menuTitle   = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                                          text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, null, true, Color.White),
                                          Constants.MENU_TITLE_POSITION,
                                          asset);
 
             menuOption = new MenuOption[6];
-            menuOption[0] = new MenuOption(asset.LoadModel(12),
+            menuOption[0] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                                         text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, null, true, Color.White),
                                         Constants.MENU_POSITION[0],
                                         asset);
 
-            menuOption[1] = new MenuOption(asset.LoadModel(12),
+            menuOption[1] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                                         text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, null, true, Color.White),
                                         Constants.MENU_POSITION[1],
                                         asset);
 
-            menuOption[2] = new MenuOption(asset.LoadModel(12),
+            menuOption[2] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                                         text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, null, true, Color.White),
                                         Constants.MENU_POSITION[2],
                                         asset);
 
-            menuOption[3] = new MenuOption(asset.LoadModel(12),
+            menuOption[3] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                                         text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, null, true, Color.White),
                                         Constants.MENU_POSITION[3],
                                         asset);
 
-            menuOption[4] = new MenuOption(asset.LoadModel(12),
+            menuOption[4] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                                         text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, null, true, Color.White),
                                         Constants.MENU_POSITION[4],
                                         asset);
 
-            menuOption[5] = new MenuOption(asset.LoadModel(12),
+            menuOption[5] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                                         text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, null, true, Color.White),
                                         Constants.MENU_POSITION[5],
                                         asset);

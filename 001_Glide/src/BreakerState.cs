@@ -177,7 +177,7 @@ namespace Glide
             particle = (IParticleInterface)parent.Game.Services.GetService(typeof(IParticleInterface));
 
             // Initialize the ParticleInterface.
-            particle.LoadSettings(asset.LoadEffect(46), asset.LoadParticle(45), asset.LoadTexture(47));
+            particle.LoadSettings(asset.LoadEffect(AssetManager.ASSET_PARTICLE_EFFECT), asset.LoadParticle(AssetManager.ASSET_BLOCK_PARTICLE_SETTINGS), asset.LoadTexture(AssetManager.ASSET_BLOCK_PARTICLE_TEXTURE));
 
             // Initialize fields.
             camera = new Camera(new Vector3(0, -10, 110),
@@ -196,10 +196,10 @@ namespace Glide
             // Sweep-and-prune broad phase, so the simulator only tests pairs whose bounds overlap.
             physics.BroadPhaseCollider = new SweepAndPruneCollider(physics);
             currentPlayer = newPlayer;
-            player = new Player(physics, asset.LoadModel(11), Constants.PLAYER_COLOR[0],
+            player = new Player(physics, asset.LoadModel(AssetManager.ASSET_MALLET), Constants.PLAYER_COLOR[0],
                 Position.LEFT_MIDDLE, 0, (int)currentPlayer, Side.LEFT);
             // Starts at PUCK_LEFT_START, the same point LoadLevel and GoalScored put it back to.
-            puck = new Puck(physics, audio, asset.LoadModel(0), Constants.PUCK_COLOR[0],
+            puck = new Puck(physics, audio, asset.LoadModel(AssetManager.ASSET_PUCK_ROUND), Constants.PUCK_COLOR[0],
                 Constants.PUCK_LEFT_START, Constants.ROUND_PUCK_BIAS, true);
             puck.swapAudio = true;
             // Sets the puck's audio listener from the camera's starting position, up vector and
@@ -212,22 +212,22 @@ namespace Glide
             // Create the table.
             borderView = Matrix.CreateLookAt(new Vector3(0, 70, 0), new Vector3(0, 0, 0), new Vector3(0, 0, -1));
             // Goals come back into this class through the GoalScored delegate passed here.
-            table = new Table(physics, asset.LoadModel(7), asset.LoadModel(6), asset.LoadModel(3),
-                asset.LoadTexture(16), asset.LoadTexture(15),
+            table = new Table(physics, asset.LoadModel(AssetManager.ASSET_TABLE), asset.LoadModel(AssetManager.ASSET_RAIL_NO_SCORE), asset.LoadModel(AssetManager.ASSET_SHIELD_SMALL),
+                asset.LoadTexture(AssetManager.ASSET_TABLE_TEXTURE), asset.LoadTexture(AssetManager.ASSET_SURFACE_BLACK),
                 Constants.TABLE_COLOR, Constants.RAIL_COLOR, new GoalResponse(GoalScored), projMatrix);
-            surface = asset.LoadModel(8);
-            surfaceTexture1 = asset.LoadTexture(14);
-            surfaceTexture2 = asset.LoadTexture(15);
+            surface = asset.LoadModel(AssetManager.ASSET_SURFACE);
+            surfaceTexture1 = asset.LoadTexture(AssetManager.ASSET_SURFACE_WHITE);
+            surfaceTexture2 = asset.LoadTexture(AssetManager.ASSET_SURFACE_BLACK);
 
             // Create the room.
-            room = new Room(asset.LoadModel(9), Constants.ROOM_COLOR, Vector3.Zero);
+            room = new Room(asset.LoadModel(AssetManager.ASSET_ROOM), Constants.ROOM_COLOR, Vector3.Zero);
 
             // Create the option icons.
-            quitIcon = new MenuOption(asset.LoadModel(12), asset.LoadTexture(31), Constants.QUIT_POSITION, asset);
-            pauseIcon = new MenuOption(asset.LoadModel(12), asset.LoadTexture(36), Constants.READY_POSITION, asset);
+            quitIcon = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), asset.LoadTexture(AssetManager.ASSET_QUIT), Constants.QUIT_POSITION, asset);
+            pauseIcon = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), asset.LoadTexture(AssetManager.ASSET_START), Constants.READY_POSITION, asset);
             
             // Create the blocks.
-            blockModel = asset.LoadInstancedModel(13);
+            blockModel = asset.LoadInstancedModel(AssetManager.ASSET_BLOCK);
             // The list must exist before the blocks are built, because each Block receives a
             // reference to it.
             blockList = new List<Block>();
@@ -258,41 +258,41 @@ namespace Glide
             lives = 5;
             gameOver = false;
             paused = false;
-            scoreDisplay1a = new ScoreDisplay(asset.LoadModel(10), Constants.PB_SCORE_POSITION[0],
+            scoreDisplay1a = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.PB_SCORE_POSITION[0],
                 Constants.SCORE_NUMBER_COLOR, Matrix.CreateFromYawPitchRoll(-(float)(Math.PI / 2), -(float)(Math.PI / 2), 0), projMatrix);
-            scoreDisplay1b = new ScoreDisplay(asset.LoadModel(10), Constants.PB_SCORE_POSITION[1],
+            scoreDisplay1b = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.PB_SCORE_POSITION[1],
                 Constants.SCORE_NUMBER_COLOR, Matrix.CreateFromYawPitchRoll(-(float)(Math.PI / 2), -(float)(Math.PI / 2), 0), projMatrix);
-            scoreDisplay1c = new ScoreDisplay(asset.LoadModel(10), Constants.PB_SCORE_POSITION[2],
+            scoreDisplay1c = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.PB_SCORE_POSITION[2],
                 Constants.SCORE_NUMBER_COLOR, Matrix.CreateFromYawPitchRoll(-(float)(Math.PI / 2), -(float)(Math.PI / 2), 0), projMatrix);
-            scoreDisplay1d = new ScoreDisplay(asset.LoadModel(10), Constants.PB_SCORE_POSITION[3],
+            scoreDisplay1d = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.PB_SCORE_POSITION[3],
                 Constants.SCORE_NUMBER_COLOR, Matrix.CreateFromYawPitchRoll(-(float)(Math.PI / 2), -(float)(Math.PI / 2), 0), projMatrix);
-            scoreDisplay1e = new ScoreDisplay(asset.LoadModel(10), Constants.PB_SCORE_POSITION[4],
+            scoreDisplay1e = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.PB_SCORE_POSITION[4],
                 Constants.SCORE_NUMBER_COLOR, Matrix.CreateFromYawPitchRoll(-(float)(Math.PI / 2), -(float)(Math.PI / 2), 0), projMatrix);
-            scoreDisplay1f = new ScoreDisplay(asset.LoadModel(10), Constants.PB_SCORE_POSITION[5],
+            scoreDisplay1f = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.PB_SCORE_POSITION[5],
                 Constants.SCORE_NUMBER_COLOR, Matrix.CreateFromYawPitchRoll(-(float)(Math.PI / 2), -(float)(Math.PI / 2), 0), projMatrix);
-            scoreDisplay1g = new ScoreDisplay(asset.LoadModel(10), Constants.PB_SCORE_POSITION[6],
+            scoreDisplay1g = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.PB_SCORE_POSITION[6],
                 Constants.SCORE_NUMBER_COLOR, Matrix.CreateFromYawPitchRoll(-(float)(Math.PI / 2), -(float)(Math.PI / 2), 0), projMatrix);
-            levelDisplay1a = new ScoreDisplay(asset.LoadModel(10), Constants.PB_LEVEL_POSITION[0],
+            levelDisplay1a = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.PB_LEVEL_POSITION[0],
                 Constants.SCORE_NUMBER_COLOR, Matrix.CreateFromYawPitchRoll(-(float)(Math.PI / 2), -(float)(Math.PI / 2), 0), projMatrix);
-            levelDisplay1b = new ScoreDisplay(asset.LoadModel(10), Constants.PB_LEVEL_POSITION[1],
+            levelDisplay1b = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.PB_LEVEL_POSITION[1],
                 Constants.SCORE_NUMBER_COLOR, Matrix.CreateFromYawPitchRoll(-(float)(Math.PI / 2), -(float)(Math.PI / 2), 0), projMatrix);
-            levelDisplay1c = new ScoreDisplay(asset.LoadModel(10), Constants.PB_LEVEL_POSITION[2],
+            levelDisplay1c = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.PB_LEVEL_POSITION[2],
                 Constants.SCORE_NUMBER_COLOR, Matrix.CreateFromYawPitchRoll(-(float)(Math.PI / 2), -(float)(Math.PI / 2), 0), projMatrix);
-            levelDisplay1d = new ScoreDisplay(asset.LoadModel(10), Constants.PB_LEVEL_POSITION[4],
+            levelDisplay1d = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.PB_LEVEL_POSITION[4],
                 Constants.SCORE_NUMBER_COLOR, Matrix.CreateFromYawPitchRoll(-(float)(Math.PI / 2), -(float)(Math.PI / 2), 0), projMatrix);
-            levelDisplay1e = new ScoreDisplay(asset.LoadModel(10), Constants.PB_LEVEL_POSITION[5],
+            levelDisplay1e = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.PB_LEVEL_POSITION[5],
                 Constants.SCORE_NUMBER_COLOR, Matrix.CreateFromYawPitchRoll(-(float)(Math.PI / 2), -(float)(Math.PI / 2), 0), projMatrix);
-            levelDisplay1f = new ScoreDisplay(asset.LoadModel(10), Constants.PB_LEVEL_POSITION[6],
+            levelDisplay1f = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.PB_LEVEL_POSITION[6],
                 Constants.SCORE_NUMBER_COLOR, Matrix.CreateFromYawPitchRoll(-(float)(Math.PI / 2), -(float)(Math.PI / 2), 0), projMatrix);
-            pauseDisplay1a = new ScoreDisplay(asset.LoadModel(10), Constants.PB_PAUSE_POSITION[0],
+            pauseDisplay1a = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.PB_PAUSE_POSITION[0],
                 Constants.SCORE_NUMBER_COLOR, Matrix.CreateFromYawPitchRoll(-(float)(Math.PI / 2), -(float)(Math.PI / 2), 0), projMatrix);
-            pauseDisplay1b = new ScoreDisplay(asset.LoadModel(10), Constants.PB_PAUSE_POSITION[1],
+            pauseDisplay1b = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.PB_PAUSE_POSITION[1],
                 Constants.SCORE_NUMBER_COLOR, Matrix.CreateFromYawPitchRoll(-(float)(Math.PI / 2), -(float)(Math.PI / 2), 0), projMatrix);
-            pauseDisplay1c = new ScoreDisplay(asset.LoadModel(10), Constants.PB_PAUSE_POSITION[2],
+            pauseDisplay1c = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.PB_PAUSE_POSITION[2],
                 Constants.SCORE_NUMBER_COLOR, Matrix.CreateFromYawPitchRoll(-(float)(Math.PI / 2), -(float)(Math.PI / 2), 0), projMatrix);
-            pauseDisplay1d = new ScoreDisplay(asset.LoadModel(10), Constants.PB_PAUSE_POSITION[3],
+            pauseDisplay1d = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.PB_PAUSE_POSITION[3],
                 Constants.SCORE_NUMBER_COLOR, Matrix.CreateFromYawPitchRoll(-(float)(Math.PI / 2), -(float)(Math.PI / 2), 0), projMatrix);
-            pauseDisplay1e = new ScoreDisplay(asset.LoadModel(10), Constants.PB_PAUSE_POSITION[4],
+            pauseDisplay1e = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.PB_PAUSE_POSITION[4],
                 Constants.SCORE_NUMBER_COLOR, Matrix.CreateFromYawPitchRoll(-(float)(Math.PI / 2), -(float)(Math.PI / 2), 0), projMatrix);
             // Must run after the player, puck and block pool exist, because it resets their
             // positions and block types.
@@ -322,9 +322,9 @@ namespace Glide
         {
             // Draw uses quitText and pauseText whenever the game is paused or over, so this must
             // run before that first happens.
-            quitText = new MenuOption(asset.LoadModel(12), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE,
+            quitText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE,
                 "Quit", true, Color.White), Constants.QUIT_POSITION, asset);
-            pauseText = new MenuOption(asset.LoadModel(12), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE,
+            pauseText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE,
                 "  Resume", true, Color.White), Constants.READY_POSITION, asset);
         }
 

@@ -81,37 +81,37 @@ namespace Glide
                 Constants.MIN_VIEWING_DEPTH,
                 Constants.MAX_VIEWING_DEPTH);
 
-            cursor = new MalletModel(asset.LoadModel(11), Constants.PLAYER_COLOR[0]);
+            cursor = new MalletModel(asset.LoadModel(AssetManager.ASSET_MALLET), Constants.PLAYER_COLOR[0]);
 
             gameModels = new MalletModel[7];
             for (int i = 0; i < 7; i++)
             {
-                gameModels[i] = new MalletModel(asset.LoadModel(11), Constants.PLAYER_COLOR[0]);
+                gameModels[i] = new MalletModel(asset.LoadModel(AssetManager.ASSET_MALLET), Constants.PLAYER_COLOR[0]);
                 gameModels[i].position = Constants.PREVIEW_GAMES[i];
             }
 
             scoreModels = new PuckModel[10];
             for (int i = 0; i < 10; i++)
             {
-                scoreModels[i] = new PuckModel(asset.LoadModel(0), Constants.PUCK_COLOR[0]);
+                scoreModels[i] = new PuckModel(asset.LoadModel(AssetManager.ASSET_PUCK_ROUND), Constants.PUCK_COLOR[0]);
                 scoreModels[i].position = Constants.PREVIEW_SCORE[i];
             }
 
-            table = new TableModel(asset.LoadModel(7), asset.LoadModel(5), asset.LoadModel(3),
-                asset.LoadTexture(16), asset.LoadTexture(14), Constants.TABLE_COLOR, Constants.RAIL_COLOR, projMatrix);
-            surface = asset.LoadModel(8);
+            table = new TableModel(asset.LoadModel(AssetManager.ASSET_TABLE), asset.LoadModel(AssetManager.ASSET_RAIL_SCORE), asset.LoadModel(AssetManager.ASSET_SHIELD_SMALL),
+                asset.LoadTexture(AssetManager.ASSET_TABLE_TEXTURE), asset.LoadTexture(AssetManager.ASSET_SURFACE_WHITE), Constants.TABLE_COLOR, Constants.RAIL_COLOR, projMatrix);
+            surface = asset.LoadModel(AssetManager.ASSET_SURFACE);
 
             surfaceTexture = new Texture2D[4];
-            surfaceTexture[0] = asset.LoadTexture(14);
-            surfaceTexture[1] = asset.LoadTexture(15);
-            surfaceTexture[2] = asset.LoadTexture(48);
-            surfaceTexture[3] = asset.LoadTexture(14);
+            surfaceTexture[0] = asset.LoadTexture(AssetManager.ASSET_SURFACE_WHITE);
+            surfaceTexture[1] = asset.LoadTexture(AssetManager.ASSET_SURFACE_BLACK);
+            surfaceTexture[2] = asset.LoadTexture(AssetManager.ASSET_SURFACE_SAND);
+            surfaceTexture[3] = asset.LoadTexture(AssetManager.ASSET_SURFACE_WHITE);
 
             // water effect
-            waterSurface = asset.LoadModel(49);
-            surfaceEffect = asset.LoadEffect(54);
-            surfaceEffect.Parameters["gEnvTexture"].SetValue(asset.LoadTextureCube(56));
-            surfaceEffect.Parameters["NormalTexture"].SetValue(asset.LoadTexture(55));
+            waterSurface = asset.LoadModel(AssetManager.ASSET_WATER_SURFACE);
+            surfaceEffect = asset.LoadEffect(AssetManager.ASSET_WATER_EFFECT);
+            surfaceEffect.Parameters["gEnvTexture"].SetValue(asset.LoadTextureCube(AssetManager.ASSET_WATER_MAP));
+            surfaceEffect.Parameters["NormalTexture"].SetValue(asset.LoadTexture(AssetManager.ASSET_WATER_WAVES));
             foreach (ModelMesh mesh in waterSurface.Meshes)
             {
                 foreach (ModelMeshPart part in mesh.MeshParts)
@@ -120,13 +120,13 @@ namespace Glide
                 }
             }
 
-            room = new Room(asset.LoadModel(9), Constants.ROOM_COLOR, Vector3.Zero);
+            room = new Room(asset.LoadModel(AssetManager.ASSET_ROOM), Constants.ROOM_COLOR, Vector3.Zero);
 
             // game items
-            puckRound = asset.LoadModel(0);
-            puckSquare = asset.LoadModel(1);
-            puckDuck = asset.LoadModel(2);
-            puckGlowDuck = asset.LoadModel(35);
+            puckRound = asset.LoadModel(AssetManager.ASSET_PUCK_ROUND);
+            puckSquare = asset.LoadModel(AssetManager.ASSET_PUCK_SQUARE);
+            puckDuck = asset.LoadModel(AssetManager.ASSET_PUCK_DUCK);
+            puckGlowDuck = asset.LoadModel(AssetManager.ASSET_PUCK_GLOW_DUCK);
             currentPuck = null;
             currentPuckType = PuckType.ROUND;
             rotMatrix = Matrix.CreateFromYawPitchRoll(0.7853982f, 0, 0);
@@ -137,37 +137,37 @@ namespace Glide
 
             if (sessionType == NetworkSessionType.PlayerMatch)
             {
-                menuTitle = new MenuOption(asset.LoadModel(12),
+                menuTitle = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                     text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Live Game", true, Color.Green),
                     Constants.MENU_POSITION[0],
                     asset);
             }
             else
             {
-                menuTitle = new MenuOption(asset.LoadModel(12),
+                menuTitle = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                     text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Link Game", true, Color.Green),
                     Constants.MENU_POSITION[0],
                     asset);
             }
             menuOption = new MenuOption[5];
-            menuOption[0] = new MenuOption(asset.LoadModel(12),
+            menuOption[0] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                 text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Searching...", true, Color.White),
                 Constants.MENU_POSITION[1],
                 asset);
-            menuOption[1] = new MenuOption(asset.LoadModel(12),
+            menuOption[1] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                 Constants.MENU_POSITION[2],
                 asset);
-            menuOption[2] = new MenuOption(asset.LoadModel(12),
+            menuOption[2] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                 Constants.MENU_POSITION[3],
                 asset);
-            menuOption[3] = new MenuOption(asset.LoadModel(12),
+            menuOption[3] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                 Constants.MENU_POSITION[4],
                 asset);
-            menuOption[4] = new MenuOption(asset.LoadModel(12),
+            menuOption[4] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                 Constants.MENU_POSITION[5],
                 asset);
 
-            previewText = new MenuOption(asset.LoadModel(12),
+            previewText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                     text.CreateText(512, 128, 0.5f, "Games  Score", true, Color.White),
                     new Vector3(-1.3f, 5, 8),
                     asset);

@@ -111,20 +111,20 @@ namespace Glide
             switch (surfaceType)
             {
                 case NSSurfaceType.NORMAL:
-                    surfaceTexture = asset.LoadTexture((int)AssetManager.ASSET_SURFACE_WHITE);
+                    surfaceTexture = asset.LoadTexture(AssetManager.ASSET_SURFACE_WHITE);
                     break;
                 case NSSurfaceType.GLOW:
-                    surfaceTexture = asset.LoadTexture((int)AssetManager.ASSET_SURFACE_BLACK);
+                    surfaceTexture = asset.LoadTexture(AssetManager.ASSET_SURFACE_BLACK);
                     break;
                 case NSSurfaceType.SAND:
-                    surfaceTexture = asset.LoadTexture((int)AssetManager.ASSET_SURFACE_SAND);
-                    particle.LoadSettings(asset.LoadEffect((int)AssetManager.ASSET_PARTICLE_EFFECT), asset.LoadParticle((int)AssetManager.ASSET_SAND_PARTICLE_SETTINGS)
-                            , asset.LoadTexture((int)AssetManager.ASSET_SAND_PARTICLE_TEXTURE));
+                    surfaceTexture = asset.LoadTexture(AssetManager.ASSET_SURFACE_SAND);
+                    particle.LoadSettings(asset.LoadEffect(AssetManager.ASSET_PARTICLE_EFFECT), asset.LoadParticle(AssetManager.ASSET_SAND_PARTICLE_SETTINGS)
+                            , asset.LoadTexture(AssetManager.ASSET_SAND_PARTICLE_TEXTURE));
                     break;
                 case NSSurfaceType.WATER:
-                    surfaceTexture = asset.LoadTexture((int)AssetManager.ASSET_SURFACE_WHITE);
-                    particle.LoadSettings(asset.LoadEffect((int)AssetManager.ASSET_PARTICLE_EFFECT), asset.LoadParticle((int)AssetManager.ASSET_WATER_PARTICLE_SETTINGS)
-                            , asset.LoadTexture((int)AssetManager.ASSET_WATER_PARTICLE_TEXTURE));
+                    surfaceTexture = asset.LoadTexture(AssetManager.ASSET_SURFACE_WHITE);
+                    particle.LoadSettings(asset.LoadEffect(AssetManager.ASSET_PARTICLE_EFFECT), asset.LoadParticle(AssetManager.ASSET_WATER_PARTICLE_SETTINGS)
+                            , asset.LoadTexture(AssetManager.ASSET_WATER_PARTICLE_TEXTURE));
                     break;
             }
             //Initialize viewing structures and physics engine structure
@@ -169,56 +169,56 @@ namespace Glide
             {
 			//normal round puck
                 case PuckType.ROUND:
-                    puck = new Puck(physics, audio, asset.LoadModel((int)AssetManager.ASSET_PUCK_ROUND),
+                    puck = new Puck(physics, audio, asset.LoadModel(AssetManager.ASSET_PUCK_ROUND),
 						Constants.PUCK_COLOR[(int)Constants.BasicColors.BLUE], Vector3.Zero,
 						Constants.ROUND_PUCK_BIAS, true);
-                    table = new Table( physics, asset.LoadModel((int)AssetManager.ASSET_TABLE),
-                        asset.LoadModel((int)AssetManager.ASSET_RAIL_SCORE), asset.LoadModel((int)AssetManager.ASSET_SHIELD_SMALL)
-						, asset.LoadTexture((int)AssetManager.ASSET_TABLE_TEXTURE), asset.LoadTexture((int)AssetManager.ASSET_SURFACE_WHITE),
+                    table = new Table( physics, asset.LoadModel(AssetManager.ASSET_TABLE),
+                        asset.LoadModel(AssetManager.ASSET_RAIL_SCORE), asset.LoadModel(AssetManager.ASSET_SHIELD_SMALL)
+						, asset.LoadTexture(AssetManager.ASSET_TABLE_TEXTURE), asset.LoadTexture(AssetManager.ASSET_SURFACE_WHITE),
                         Constants.TABLE_COLOR, Constants.RAIL_COLOR, gResponse, projMatrix);
                     break;
 			//square puck
                 case PuckType.SQUARE:
-                    puck = new Puck(physics, audio, asset.LoadModel((int)AssetManager.ASSET_PUCK_SQUARE),  
+                    puck = new Puck(physics, audio, asset.LoadModel(AssetManager.ASSET_PUCK_SQUARE),  
 						Constants.PUCK_COLOR[(int)Constants.BasicColors.BLUE], Vector3.Zero
 						, 0, false);
 
-                    table = new Table(physics, asset.LoadModel((int)AssetManager.ASSET_TABLE),
-                        asset.LoadModel((int)AssetManager.ASSET_RAIL_SCORE), asset.LoadModel((int)AssetManager.ASSET_SHIELD_SMALL)
-						, asset.LoadTexture((int)AssetManager.ASSET_TABLE_TEXTURE), asset.LoadTexture((int)AssetManager.ASSET_SURFACE_WHITE),
+                    table = new Table(physics, asset.LoadModel(AssetManager.ASSET_TABLE),
+                        asset.LoadModel(AssetManager.ASSET_RAIL_SCORE), asset.LoadModel(AssetManager.ASSET_SHIELD_SMALL)
+						, asset.LoadTexture(AssetManager.ASSET_TABLE_TEXTURE), asset.LoadTexture(AssetManager.ASSET_SURFACE_WHITE),
                         Constants.TABLE_COLOR, Constants.RAIL_COLOR, gResponse, projMatrix);
                     break;
 			//normal round rubber duck puck
                 case PuckType.DUCK:
-                    puck = new Puck(physics, audio, asset.LoadModel((int)AssetManager.ASSET_PUCK_DUCK),
+                    puck = new Puck(physics, audio, asset.LoadModel(AssetManager.ASSET_PUCK_DUCK),
 						Constants.PUCK_COLOR[(int)Constants.BasicColors.BLUE], Vector3.Zero
                         , 0, true);
 
-                    table = new Table(physics, asset.LoadModel((int)AssetManager.ASSET_TABLE),
-                        asset.LoadModel((int)AssetManager.ASSET_RAIL_SCORE), asset.LoadModel((int)AssetManager.ASSET_SHIELD_LARGE)
-						, asset.LoadTexture((int)AssetManager.ASSET_TABLE_TEXTURE), asset.LoadTexture((int)AssetManager.ASSET_SURFACE_WHITE),
+                    table = new Table(physics, asset.LoadModel(AssetManager.ASSET_TABLE),
+                        asset.LoadModel(AssetManager.ASSET_RAIL_SCORE), asset.LoadModel(AssetManager.ASSET_SHIELD_LARGE)
+						, asset.LoadTexture(AssetManager.ASSET_TABLE_TEXTURE), asset.LoadTexture(AssetManager.ASSET_SURFACE_WHITE),
                         Constants.TABLE_COLOR, Constants.RAIL_COLOR, gResponse, projMatrix);
                     break;
 			//rubber glowing duck puck
                 case PuckType.GLOW_DUCK:
-                    puck = new Puck(physics, audio, asset.LoadModel((int)AssetManager.ASSET_PUCK_GLOW_DUCK),
+                    puck = new Puck(physics, audio, asset.LoadModel(AssetManager.ASSET_PUCK_GLOW_DUCK),
 						Constants.PUCK_COLOR[(int)Constants.BasicColors.BLUE], Vector3.Zero
                         , 0, true);
                     puck.glows = true;
                     puck.glowColor = Vector3.UnitY;
 
-                    table = new Table(physics, asset.LoadModel((int)AssetManager.ASSET_TABLE),
-                        asset.LoadModel((int)AssetManager.ASSET_RAIL_SCORE), asset.LoadModel((int)AssetManager.ASSET_SHIELD_LARGE)
-						, asset.LoadTexture((int)AssetManager.ASSET_TABLE_TEXTURE), asset.LoadTexture((int)AssetManager.ASSET_SURFACE_WHITE),
+                    table = new Table(physics, asset.LoadModel(AssetManager.ASSET_TABLE),
+                        asset.LoadModel(AssetManager.ASSET_RAIL_SCORE), asset.LoadModel(AssetManager.ASSET_SHIELD_LARGE)
+						, asset.LoadTexture(AssetManager.ASSET_TABLE_TEXTURE), asset.LoadTexture(AssetManager.ASSET_SURFACE_WHITE),
                         Constants.TABLE_COLOR, Constants.RAIL_COLOR, gResponse, projMatrix);
                     break;
             }
             puck.UpdateListener(camera.getPosition(), camera.getUp(), camera.getHeading());
-            surface = asset.LoadModel((int)AssetManager.ASSET_SURFACE);
-            waterSurface = asset.LoadModel((int)AssetManager.ASSET_WATER_SURFACE);
-            surfaceEffect = asset.LoadEffect((int)AssetManager.ASSET_WATER_EFFECT);
-            surfaceEffect.Parameters["gEnvTexture"].SetValue((TextureCube)asset.LoadTextureCube((int)AssetManager.ASSET_WATER_MAP));
-            surfaceEffect.Parameters["NormalTexture"].SetValue((Texture2D)asset.LoadTexture((int)AssetManager.ASSET_WATER_WAVES));
+            surface = asset.LoadModel(AssetManager.ASSET_SURFACE);
+            waterSurface = asset.LoadModel(AssetManager.ASSET_WATER_SURFACE);
+            surfaceEffect = asset.LoadEffect(AssetManager.ASSET_WATER_EFFECT);
+            surfaceEffect.Parameters["gEnvTexture"].SetValue(asset.LoadTextureCube(AssetManager.ASSET_WATER_MAP));
+            surfaceEffect.Parameters["NormalTexture"].SetValue(asset.LoadTexture(AssetManager.ASSET_WATER_WAVES));
             //set effect for the wave
             foreach (ModelMesh mesh in waterSurface.Meshes)
             {
@@ -228,17 +228,17 @@ namespace Glide
                 }
             }
             //Initialize room
-            room = new Room(asset.LoadModel((int)AssetManager.ASSET_ROOM), Constants.ROOM_COLOR, Vector3.Zero);
+            room = new Room(asset.LoadModel(AssetManager.ASSET_ROOM), Constants.ROOM_COLOR, Vector3.Zero);
             //Initialize scoreboard and scorekeeping
             gameLimit = newGameLimit;
             scoreLimit = newScoreLimit;
-            scoreDisplay1a = new ScoreDisplay(asset.LoadModel((int)AssetManager.ASSET_SCORE), Constants.SCORE_POSITION[0],
+            scoreDisplay1a = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.SCORE_POSITION[0],
                 Constants.SCORE_NUMBER_COLOR, Matrix.Identity, projMatrix);
-            scoreDisplay1b = new ScoreDisplay(asset.LoadModel((int)AssetManager.ASSET_SCORE), Constants.SCORE_POSITION[1],
+            scoreDisplay1b = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.SCORE_POSITION[1],
                 Constants.SCORE_NUMBER_COLOR, Matrix.Identity, projMatrix);
-            scoreDisplay2a = new ScoreDisplay(asset.LoadModel((int)AssetManager.ASSET_SCORE), Constants.SCORE_POSITION[2],
+            scoreDisplay2a = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.SCORE_POSITION[2],
                         Constants.SCORE_NUMBER_COLOR, Matrix.Identity, projMatrix);
-            scoreDisplay2b = new ScoreDisplay(asset.LoadModel((int)AssetManager.ASSET_SCORE), Constants.SCORE_POSITION[3],
+            scoreDisplay2b = new ScoreDisplay(asset.LoadModel(AssetManager.ASSET_SCORE), Constants.SCORE_POSITION[3],
                         Constants.SCORE_NUMBER_COLOR, Matrix.Identity, projMatrix);
             score1a = 0;
             score1b = 0;
@@ -250,19 +250,19 @@ namespace Glide
             scoringSide = Side.LEFT;
             //Menu display
             borderView = Matrix.CreateLookAt(new Vector3(0, 70, 0), new Vector3(0, 0, 0), new Vector3(0, 0, -1));
-            displayBorder = new MenuOption(asset.LoadModel((int)AssetManager.ASSET_BORDER),
-                asset.LoadTexture((int)(AssetManager.ASSET_BORDER_TEXTURE)), Vector3.Zero, asset);
-            quitText = new MenuOption(asset.LoadModel((int)( AssetManager.ASSET_MENU))
+            displayBorder = new MenuOption(asset.LoadModel(AssetManager.ASSET_BORDER),
+                asset.LoadTexture(AssetManager.ASSET_BORDER_TEXTURE), Vector3.Zero, asset);
+            quitText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU)
 				, text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Quit", true, Color.White)
 				, Constants.QUIT_POSITION, asset);
-            quitIcon = new MenuOption(asset.LoadModel((int)( AssetManager.ASSET_MENU)), asset.LoadTexture((int)(AssetManager.ASSET_QUIT))
+            quitIcon = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), asset.LoadTexture(AssetManager.ASSET_QUIT)
 				, Constants.QUIT_POSITION, asset);
-            resetText = new MenuOption(asset.LoadModel((int)(AssetManager.ASSET_MENU)),
+            resetText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
 				text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "     Reset Puck",
                             true, Color.White), Constants.READY_POSITION, asset);
-            resetIcon = new MenuOption(asset.LoadModel((int)( AssetManager.ASSET_MENU)), asset.LoadTexture((int)( AssetManager.ASSET_RESET))
+            resetIcon = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), asset.LoadTexture(AssetManager.ASSET_RESET)
 				, Constants.READY_POSITION, asset);
-            emptyText = new MenuOption(asset.LoadModel((int)(AssetManager.ASSET_MENU)), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "", true, Color.White)
+            emptyText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "", true, Color.White)
                     , new Vector3(0f, 0f, 0f), asset);
             displayText1 = emptyText;
             displayText2 = emptyText;
@@ -432,12 +432,12 @@ namespace Glide
 			//Check to see if it is a local player and assign only that player based on input
             if (e.Gamer.IsLocal)
             {
-                players[playerCount] = new Player(physics, asset.LoadModel((int)AssetManager.ASSET_MALLET),
+                players[playerCount] = new Player(physics, asset.LoadModel(AssetManager.ASSET_MALLET),
 						Constants.PLAYER_COLOR[playerCount], position, e.Gamer.Id, (LocalNetworkGamer)e.Gamer, side);
             }
             else
             {
-                players[playerCount] = new Player(physics, asset.LoadModel((int)AssetManager.ASSET_MALLET),
+                players[playerCount] = new Player(physics, asset.LoadModel(AssetManager.ASSET_MALLET),
 						Constants.PLAYER_COLOR[playerCount], position, e.Gamer.Id, side);
             }
             e.Gamer.Tag = players[playerCount];
@@ -525,7 +525,7 @@ namespace Glide
 				        else
 				        {
 				            displayText1 =
-				                new MenuOption(asset.LoadModel((int)AssetManager.ASSET_MENU),
+				                new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
 				                    text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Goal!", true,
 				                        Color.Green), new Vector3(0.0f, 0, 0.2f), asset);
 				            displayText2 = emptyText;
@@ -544,7 +544,7 @@ namespace Glide
 				    else
 				    {
 				        displayText1 =
-				            new MenuOption(asset.LoadModel((int)AssetManager.ASSET_MENU),
+				            new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
 				                text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Goal!", true,
 				                    Color.Green), new Vector3(0.0f, 0, 0.2f), asset);
 				        displayText2 = emptyText;
@@ -582,7 +582,7 @@ namespace Glide
 				        else
 				        {
 				            displayText1 =
-				                new MenuOption(asset.LoadModel((int)AssetManager.ASSET_MENU),
+				                new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
 				                    text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Goal!", true,
 				                        Color.Green), new Vector3(0.0f, 0, 0.2f), asset);
 				            displayText2 = emptyText;
@@ -601,7 +601,7 @@ namespace Glide
 				    else
 				    {
 				        displayText1 =
-				            new MenuOption(asset.LoadModel((int)AssetManager.ASSET_MENU),
+				            new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
 				                text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Goal!", true, Color.Green),
 				                new Vector3(0.0f, 0, 0.2f), asset);
 				        displayText2 = emptyText;
@@ -634,19 +634,19 @@ namespace Glide
 		    {
 		        case Side.LEFT:
 		            gameWinsLeft +=1;
-		            displayText1 = new MenuOption(asset.LoadModel((int) AssetManager.ASSET_MENU),
+		            displayText1 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
 				        	text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Left Side Wins", true, Color.Green),
 				        	new Vector3(0.0f, 0, -1.4f), asset);
-		            displayText2 = new MenuOption(asset.LoadModel((int) AssetManager.ASSET_MENU),
+		            displayText2 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
 				        	text.CreateText(512, 128, Constants.MENU_OPTION_SIZE,score1b+""+score1a +" - "+score2b+""+score2a,true,
                         Color.Green), new Vector3(0.0f, 0, 1.8f), asset);
 		            break;
 		        case Side.RIGHT:
 		            gameWinsRight +=1;
-		            displayText1 = new MenuOption(asset.LoadModel((int) AssetManager.ASSET_MENU),
+		            displayText1 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
 				        	text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Right Side Wins", true, Color.Green),
 				        	new Vector3(0.0f, 0, -1.4f), asset);
-		            displayText2 = new MenuOption(asset.LoadModel((int) AssetManager.ASSET_MENU),
+		            displayText2 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
 				        	text.CreateText(512, 128, Constants.MENU_OPTION_SIZE,score1b+""+score1a +" - "+score2b+""+score2a,true, Color.Green)
 				        	, new Vector3(0.0f, 0, 1.8f), asset);
                     break;
@@ -664,18 +664,18 @@ namespace Glide
             switch (sideWon)
             {
                 case Side.LEFT:
-                    displayText1 = new MenuOption(asset.LoadModel((int) AssetManager.ASSET_MENU),
+                    displayText1 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
 				    	text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Match Win: Left" ,true, Color.Green),
 				    	new Vector3(0.0f, 0, -1.4f), asset);
-                    displayText2 = new MenuOption(asset.LoadModel((int) AssetManager.ASSET_MENU),
+                    displayText2 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
 				    		text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, gameWinsLeft + " - " + gameWinsRight, true,
 				            Color.Green), new Vector3(0.0f, 0, 1.8f), asset);
                     break;
                 case Side.RIGHT:
-                    displayText1 = new MenuOption(asset.LoadModel((int) AssetManager.ASSET_MENU),
+                    displayText1 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
 					    	text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Match Win: Right", true, Color.Green)
 					    	, new Vector3(0.0f, 0, -1.4f), asset);
-                    displayText2 = new MenuOption(asset.LoadModel((int) AssetManager.ASSET_MENU),
+                    displayText2 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
 				    		text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, gameWinsLeft + " - " + gameWinsRight, true,
 				            Color.Green), new Vector3(0.0f, 0, 1.8f), asset);
                     break;
@@ -921,10 +921,10 @@ namespace Glide
 					}
 					else
 					{
-						displayText1 = new MenuOption(asset.LoadModel((int) AssetManager.ASSET_MENU),
+						displayText1 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
 				        	text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Game Starts", true, Color.Green)
 							, new Vector3(0.0f, 0, -1.4f), asset);
-						displayText2 = new MenuOption(asset.LoadModel((int) AssetManager.ASSET_MENU),
+						displayText2 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
 				        	text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "in "+(Constants.TIMER_LENGTH[0]/1000-
                         timer.Elapsed.Seconds),true, Color.Green), new Vector3(0.0f, 0, 1.8f), asset);
 					}

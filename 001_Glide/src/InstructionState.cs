@@ -23,22 +23,22 @@ namespace Glide
         protected override void CreateMenu()
         {
             // Create the menu entry object
-            menuTitle = new MenuOption(asset.LoadModel(12), text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "", true, Color.Green), 
+            menuTitle = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "", true, Color.Green), 
                 Constants.MENU_TITLE_POSITION, asset);
 
             // Clear menu options, as infinite version doesn't need any
             menuOption = new MenuOption[0];
 
             // Create instruction items
-            items = new MenuOption(asset.LoadModel(18), new Texture2D[] {
-                 asset.LoadTexture(19), asset.LoadTexture(20), asset.LoadTexture(21), 
-                 asset.LoadTexture(22), asset.LoadTexture(23), asset.LoadTexture(24), 
-                 asset.LoadTexture(25), asset.LoadTexture(26),
-                 asset.LoadTexture(39), asset.LoadTexture(40)},
+            items = new MenuOption(asset.LoadModel(AssetManager.ASSET_INSTRUCTIONS), new Texture2D[] {
+                 asset.LoadTexture(AssetManager.ASSET_INSTRUCTIONS_1), asset.LoadTexture(AssetManager.ASSET_INSTRUCTIONS_2), asset.LoadTexture(AssetManager.ASSET_INSTRUCTIONS_3), 
+                 asset.LoadTexture(AssetManager.ASSET_INSTRUCTIONS_4), asset.LoadTexture(AssetManager.ASSET_INSTRUCTIONS_5), asset.LoadTexture(AssetManager.ASSET_INSTRUCTIONS_6), 
+                 asset.LoadTexture(AssetManager.ASSET_INSTRUCTIONS_7), asset.LoadTexture(AssetManager.ASSET_INSTRUCTIONS_8),
+                 asset.LoadTexture(AssetManager.ASSET_INSTRUCTIONS_9), asset.LoadTexture(AssetManager.ASSET_INSTRUCTIONS_10)},
                 Constants.INSTRUCTION_POSITION, asset);
 
             // Create instruction pages
-            pages = new MenuOption(asset.LoadModel(12), new Texture2D[] {
+            pages = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), new Texture2D[] {
                  text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "1 / 10", true, Color.Green),
                  text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "2 / 10", true, Color.Green), 
                  text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "3 / 10", true, Color.Green),
@@ -52,7 +52,7 @@ namespace Glide
                 Constants.MENU_POSITION[5], asset);
 
             // Create instruction titles
-            titles = new MenuOption(asset.LoadModel(12), new Texture2D[] {
+            titles = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), new Texture2D[] {
                  text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Controls", true, Color.Green), 
                  text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Basics", true, Color.Green),
                  text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Basics", true, Color.Green), 
@@ -66,7 +66,7 @@ namespace Glide
                 Constants.MENU_TITLE_POSITION, asset);
 
             items.canSlide = true;
-            items.mask = asset.LoadTexture(38); //So any part off the table will slide away
+            items.mask = asset.LoadTexture(AssetManager.ASSET_MASK); //So any part off the table will slide away
         }
 
         // Draw the entire menu screen

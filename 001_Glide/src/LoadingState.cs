@@ -59,25 +59,25 @@ namespace Glide
             MathHelper.ToRadians(Constants.FIELD_OF_VIEW),
             parent.Game.GraphicsDevice.Viewport.AspectRatio,
             Constants.MIN_VIEWING_DEPTH, Constants.MAX_VIEWING_DEPTH);
-            table = new TableModel(asset.LoadModel(7), asset.LoadModel(5),
-                asset.LoadModel(3), asset.LoadTexture(16),
-                asset.LoadTexture(14), Constants.TABLE_COLOR,
+            table = new TableModel(asset.LoadModel(AssetManager.ASSET_TABLE), asset.LoadModel(AssetManager.ASSET_RAIL_SCORE),
+                asset.LoadModel(AssetManager.ASSET_SHIELD_SMALL), asset.LoadTexture(AssetManager.ASSET_TABLE_TEXTURE),
+                asset.LoadTexture(AssetManager.ASSET_SURFACE_WHITE), Constants.TABLE_COLOR,
                 Constants.RAIL_COLOR, projMatrix);
-            surface = asset.LoadModel(8);
+            surface = asset.LoadModel(AssetManager.ASSET_SURFACE);
             // Same texture index as the surface texture passed to TableModel; it is reused for the
             // translucent surface drawn in Draw.
-            surfaceTexture = asset.LoadTexture(14);
-            room = new Room(asset.LoadModel(9), Constants.ROOM_COLOR, Vector3.Zero);
+            surfaceTexture = asset.LoadTexture(AssetManager.ASSET_SURFACE_WHITE);
+            room = new Room(asset.LoadModel(AssetManager.ASSET_ROOM), Constants.ROOM_COLOR, Vector3.Zero);
             // Three prebuilt text models, one per dot count, so the animation only switches an
             // index and never renders text again.
             loadingText = new MenuOption[3];
-            loadingText[0] = new MenuOption(asset.LoadModel(12),
+            loadingText[0] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Loading.", false, Color.White),
                 Constants.MENU_POSITION[0], asset);
-            loadingText[1] = new MenuOption(asset.LoadModel(12),
+            loadingText[1] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Loading..", false, Color.White),
                 Constants.MENU_POSITION[0], asset);
-            loadingText[2] = new MenuOption(asset.LoadModel(12),
+            loadingText[2] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Loading...", false, Color.White),
                 Constants.MENU_POSITION[0], asset);
             textCount = 0;

@@ -100,8 +100,8 @@ namespace Glide
             ready = new bool[4];
             for (int i = 0; i < 4; i++)
             {
-                tagsLeft[i] = new MenuOption(asset.LoadModel(12), Vector3.Zero, asset);
-                tagsRight[i] = new MenuOption(asset.LoadModel(12), Vector3.Zero, asset);
+                tagsLeft[i] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), Vector3.Zero, asset);
+                tagsRight[i] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), Vector3.Zero, asset);
 
                 ready[i] = false;
             }
@@ -116,28 +116,28 @@ namespace Glide
 
             puckType            = newPuck;
 
-            table               = new TableModel(asset.LoadModel(7), asset.LoadModel(5), asset.LoadModel(3), asset.LoadTexture(16), asset.LoadTexture(14), Constants.TABLE_COLOR, Constants.RAIL_COLOR, projMatrix);
+            table               = new TableModel(asset.LoadModel(AssetManager.ASSET_TABLE), asset.LoadModel(AssetManager.ASSET_RAIL_SCORE), asset.LoadModel(AssetManager.ASSET_SHIELD_SMALL), asset.LoadTexture(AssetManager.ASSET_TABLE_TEXTURE), asset.LoadTexture(AssetManager.ASSET_SURFACE_WHITE), Constants.TABLE_COLOR, Constants.RAIL_COLOR, projMatrix);
 
             switch (surfaceType)
             {
                 case NSSurfaceType.NORMAL:
-                    surfaceTexture = asset.LoadTexture(14);
+                    surfaceTexture = asset.LoadTexture(AssetManager.ASSET_SURFACE_WHITE);
                     break;
                 case NSSurfaceType.GLOW:
-                    surfaceTexture = asset.LoadTexture(15);
+                    surfaceTexture = asset.LoadTexture(AssetManager.ASSET_SURFACE_BLACK);
                     break;
                 case NSSurfaceType.SAND:
-                    surfaceTexture = asset.LoadTexture(48);
+                    surfaceTexture = asset.LoadTexture(AssetManager.ASSET_SURFACE_SAND);
                     break;
                 case NSSurfaceType.WATER:
-                    surfaceTexture = asset.LoadTexture(14);
+                    surfaceTexture = asset.LoadTexture(AssetManager.ASSET_SURFACE_WHITE);
                     break;
             }
-            surface = asset.LoadModel(8);
-            waterSurface = asset.LoadModel(49);
-            surfaceEffect = asset.LoadEffect(54);
-            surfaceEffect.Parameters["gEnvTexture"].SetValue(asset.LoadTextureCube(56));
-            surfaceEffect.Parameters["NormalTexture"].SetValue(asset.LoadTexture(55));
+            surface = asset.LoadModel(AssetManager.ASSET_SURFACE);
+            waterSurface = asset.LoadModel(AssetManager.ASSET_WATER_SURFACE);
+            surfaceEffect = asset.LoadEffect(AssetManager.ASSET_WATER_EFFECT);
+            surfaceEffect.Parameters["gEnvTexture"].SetValue(asset.LoadTextureCube(AssetManager.ASSET_WATER_MAP));
+            surfaceEffect.Parameters["NormalTexture"].SetValue(asset.LoadTexture(AssetManager.ASSET_WATER_WAVES));
 
             foreach (ModelMesh mesh in waterSurface.Meshes)
             {
@@ -147,17 +147,17 @@ namespace Glide
                 }
             }
 
-            room                = new Room(asset.LoadModel(9), Constants.ROOM_COLOR, Vector3.Zero);
+            room                = new Room(asset.LoadModel(AssetManager.ASSET_ROOM), Constants.ROOM_COLOR, Vector3.Zero);
             gameLimit           = newGameLimit;
             scoreLimit          = newScoreLimit;
 
             borderView = Matrix.CreateLookAt(new Vector3(0, 70, 0), new Vector3(0, 0, 0), new Vector3(0, 0, -1));
-            displayBorder = new MenuOption(asset.LoadModel(27), asset.LoadTexture(17), Vector3.Zero, asset);
-            quitText = new MenuOption(asset.LoadModel(12), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Quit", true, Color.White), Constants.QUIT_POSITION, asset);
-            quitIcon = new MenuOption(asset.LoadModel(12), asset.LoadTexture(31), Constants.QUIT_POSITION, asset);
-            readyText = new MenuOption(asset.LoadModel(12), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "   Confirm", true, Color.White), Constants.READY_POSITION, asset);
-            readyIcon = new MenuOption(asset.LoadModel(12), asset.LoadTexture(33), Constants.READY_POSITION, asset);
-            emptyText = new MenuOption(asset.LoadModel(12), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "", true, Color.White), new Vector3(0, 0, 0), asset);
+            displayBorder = new MenuOption(asset.LoadModel(AssetManager.ASSET_BORDER), asset.LoadTexture(AssetManager.ASSET_BORDER_TEXTURE), Vector3.Zero, asset);
+            quitText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Quit", true, Color.White), Constants.QUIT_POSITION, asset);
+            quitIcon = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), asset.LoadTexture(AssetManager.ASSET_QUIT), Constants.QUIT_POSITION, asset);
+            readyText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "   Confirm", true, Color.White), Constants.READY_POSITION, asset);
+            readyIcon = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), asset.LoadTexture(AssetManager.ASSET_READY), Constants.READY_POSITION, asset);
+            emptyText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "", true, Color.White), new Vector3(0, 0, 0), asset);
 
             displayText1 = emptyText;
             displayText2 = emptyText;
@@ -215,8 +215,8 @@ namespace Glide
             else
             {
                 hostQuit = true;
-                displayText1 = new MenuOption(asset.LoadModel(12), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "The host has", true, Color.Green), new Vector3(0, 0, -1.2f), asset);
-                displayText2 = new MenuOption(asset.LoadModel(12), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "ended the game", true, Color.Green), new Vector3(0, 0, 1.4f), asset);
+                displayText1 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "The host has", true, Color.Green), new Vector3(0, 0, -1.2f), asset);
+                displayText2 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "ended the game", true, Color.Green), new Vector3(0, 0, 1.4f), asset);
                 timerState = TimerState.MATCH_END;
                 timer.Reset();
                 timer.Start();
@@ -255,8 +255,8 @@ namespace Glide
         {
             if (!e.Gamer.IsHost && !hostQuit)
             {
-                displayText1 = new MenuOption(asset.LoadModel(12), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, e.Gamer.Gamertag, true, Color.Green), new Vector3(0, 0, -1.2f), asset);
-                displayText2 = new MenuOption(asset.LoadModel(12), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "left game", true, Color.Green), new Vector3(0, 0, 1.4f), asset);
+                displayText1 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, e.Gamer.Gamertag, true, Color.Green), new Vector3(0, 0, -1.2f), asset);
+                displayText2 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "left game", true, Color.Green), new Vector3(0, 0, 1.4f), asset);
                 timer.Start();
                 timerState = TimerState.GAME_END;
             }
@@ -285,7 +285,7 @@ namespace Glide
             {
                 if (gamerID[i] == -1)
                 {
-                    cursors[i] = new MalletModel(asset.LoadModel(11), Constants.PLAYER_COLOR[i]);
+                    cursors[i] = new MalletModel(asset.LoadModel(AssetManager.ASSET_MALLET), Constants.PLAYER_COLOR[i]);
                     cursors[i].position = Constants.LOBBY_POSITION[i];
 
                     if (e.Gamer.IsLocal)
@@ -301,8 +301,8 @@ namespace Glide
 
                     e.Gamer.Tag = cursors[i];
 
-                    tagsLeft[i] = new MenuOption(asset.LoadModel(12), text.CreateText(512, 128, Constants.MENU_GAMERTAG_SIZE, e.Gamer.Gamertag, true, new Color(Constants.PLAYER_COLOR[i])), Constants.LOBBY_GAMERTAG_LEFT[i], asset);
-                    tagsRight[i] = new MenuOption(asset.LoadModel(12), text.CreateText(512, 128, Constants.MENU_GAMERTAG_SIZE, e.Gamer.Gamertag, true, new Color(Constants.PLAYER_COLOR[i])), Constants.LOBBY_GAMERTAG_RIGHT[i], asset);
+                    tagsLeft[i] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_GAMERTAG_SIZE, e.Gamer.Gamertag, true, new Color(Constants.PLAYER_COLOR[i])), Constants.LOBBY_GAMERTAG_LEFT[i], asset);
+                    tagsRight[i] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_GAMERTAG_SIZE, e.Gamer.Gamertag, true, new Color(Constants.PLAYER_COLOR[i])), Constants.LOBBY_GAMERTAG_RIGHT[i], asset);
 
                     return;
                 }

@@ -49,7 +49,7 @@ namespace Glide
             model.CopyAbsoluteBoneTransformsTo(transforms);
 
             // set up effects
-            Effect effect = asset.LoadEffect(37);
+            Effect effect = asset.LoadEffect(AssetManager.ASSET_MENU_EFFECT);
             foreach (ModelMesh m in model.Meshes)
             {
                 foreach (ModelMeshPart mp in m.MeshParts)

@@ -29,11 +29,11 @@ namespace Glide
                 Quaternion.CreateFromYawPitchRoll(0, (float)(Math.PI / 2.0d), 0), true);
             projMatrix = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(Constants.FIELD_OF_VIEW),
                 parent.Game.GraphicsDevice.Viewport.AspectRatio, Constants.MIN_VIEWING_DEPTH, Constants.MAX_VIEWING_DEPTH);
-            table = new TableModel(asset.LoadModel(7), asset.LoadModel(5), asset.LoadModel(3), asset.LoadTexture(16), asset.LoadTexture(14),
+            table = new TableModel(asset.LoadModel(AssetManager.ASSET_TABLE), asset.LoadModel(AssetManager.ASSET_RAIL_SCORE), asset.LoadModel(AssetManager.ASSET_SHIELD_SMALL), asset.LoadTexture(AssetManager.ASSET_TABLE_TEXTURE), asset.LoadTexture(AssetManager.ASSET_SURFACE_WHITE),
                 Constants.TABLE_COLOR, Constants.RAIL_COLOR, projMatrix);
-            surface = asset.LoadModel(8);
-            surfaceTexture = asset.LoadTexture(14);
-            room = new Room(asset.LoadModel(9), Constants.ROOM_COLOR, Vector3.Zero);
+            surface = asset.LoadModel(AssetManager.ASSET_SURFACE);
+            surfaceTexture = asset.LoadTexture(AssetManager.ASSET_SURFACE_WHITE);
+            room = new Room(asset.LoadModel(AssetManager.ASSET_ROOM), Constants.ROOM_COLOR, Vector3.Zero);
             timer = new Stopwatch();
             timer.Start();
             SetPresence(GamerPresenceMode.AtMenu);

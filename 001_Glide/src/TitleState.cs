@@ -43,8 +43,8 @@ namespace Glide
         // Create the menu
         protected override void CreateMenu()
         {
-            logo = asset.LoadVideo(43);
-            alpha = asset.LoadVideo(44);
+            logo = asset.LoadVideo(AssetManager.ASSET_LOGO);
+            alpha = asset.LoadVideo(AssetManager.ASSET_LOGO_ALPHA);
 
             player = new VideoPlayer();
             player.IsMuted = true;
@@ -52,19 +52,19 @@ namespace Glide
             player2 = new VideoPlayer();
             player2.IsMuted = true;
             
-            menuTitle = new MenuOption(asset.LoadModel(12),
+            menuTitle = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Glide", true, Color.White),
                 Constants.MENU_TITLE_POSITION, asset);
 
             menuOption = new MenuOption[2];
 
-            menuOption[0] = new MenuOption(asset.LoadModel(18),
-                new Texture2D[] { asset.LoadTexture(29),
-                                  asset.LoadTexture(30)
+            menuOption[0] = new MenuOption(asset.LoadModel(AssetManager.ASSET_INSTRUCTIONS),
+                new Texture2D[] { asset.LoadTexture(AssetManager.ASSET_TITLE),
+                                  asset.LoadTexture(AssetManager.ASSET_FARSEER)
                                 },
                 Constants.INSTRUCTION_POSITION, asset);
 
-            menuOption[1] = new MenuOption(asset.LoadModel(12),
+            menuOption[1] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "", true, Color.White),
                 Constants.INSTRUCTION_POSITION, asset);
 
