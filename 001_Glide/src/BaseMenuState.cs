@@ -89,38 +89,38 @@ namespace Glide
         protected virtual void CreateMenu()
         {
             menuTitle   = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                                         text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, null, true, Color.White),
+                                         text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, null, true, Color.White),
                                          Constants.MENU_TITLE_POSITION,
                                          asset);
 
             menuOption = new MenuOption[6];
             menuOption[0] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                                        text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, null, true, Color.White),
+                                        text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, null, true, Color.White),
                                         Constants.MENU_POSITION[0],
                                         asset);
 
             menuOption[1] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                                        text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, null, true, Color.White),
+                                        text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, null, true, Color.White),
                                         Constants.MENU_POSITION[1],
                                         asset);
 
             menuOption[2] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                                        text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, null, true, Color.White),
+                                        text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, null, true, Color.White),
                                         Constants.MENU_POSITION[2],
                                         asset);
 
             menuOption[3] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                                        text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, null, true, Color.White),
+                                        text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, null, true, Color.White),
                                         Constants.MENU_POSITION[3],
                                         asset);
 
             menuOption[4] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                                        text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, null, true, Color.White),
+                                        text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, null, true, Color.White),
                                         Constants.MENU_POSITION[4],
                                         asset);
 
             menuOption[5] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                                        text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, null, true, Color.White),
+                                        text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, null, true, Color.White),
                                         Constants.MENU_POSITION[5],
                                         asset);
         }

@@ -322,9 +322,9 @@ namespace Glide
         {
             // Draw uses quitText and pauseText whenever the game is paused or over, so this must
             // run before that first happens.
-            quitText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE,
+            quitText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE,
                 "Quit", true, Color.White), Constants.QUIT_POSITION, asset);
-            pauseText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE,
+            pauseText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE,
                 "  Resume", true, Color.White), Constants.READY_POSITION, asset);
         }
 

@@ -138,20 +138,20 @@ namespace Glide
             if (sessionType == NetworkSessionType.PlayerMatch)
             {
                 menuTitle = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                    text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Live Game", true, Color.Green),
+                    text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, "Live Game", true, Color.Green),
                     Constants.MENU_POSITION[0],
                     asset);
             }
             else
             {
                 menuTitle = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                    text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Link Game", true, Color.Green),
+                    text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, "Link Game", true, Color.Green),
                     Constants.MENU_POSITION[0],
                     asset);
             }
             menuOption = new MenuOption[5];
             menuOption[0] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Searching...", true, Color.White),
+                text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Searching...", true, Color.White),
                 Constants.MENU_POSITION[1],
                 asset);
             menuOption[1] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
@@ -168,7 +168,7 @@ namespace Glide
                 asset);
 
             previewText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                    text.CreateText(512, 128, 0.5f, "Games  Score", true, Color.White),
+                    text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, 0.5f, "Games  Score", true, Color.White),
                     new Vector3(-1.3f, 5, 8),
                     asset);
 
@@ -459,7 +459,7 @@ namespace Glide
                             }
                             for (int j = minMenu; j <= maxMenu; j++)
                             {
-                                menuOption[j - minMenu].Texture = text.CreateText(512, 128, Constants.MENU_GAMERTAG_SIZE, sessions[j].HostGamertag, true, Color.White);
+                                menuOption[j - minMenu].Texture = text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_GAMERTAG_SIZE, sessions[j].HostGamertag, true, Color.White);
                             }
                             cursor.position.Z = menuOption[currentMenu - minMenu].position.Z;
                             UpdatePreview();
@@ -498,7 +498,7 @@ namespace Glide
 
                             for (int j = minMenu; j <= maxMenu; j++)
                             {
-                                menuOption[j - minMenu].Texture = text.CreateText(512, 128, Constants.MENU_GAMERTAG_SIZE, sessions[j].HostGamertag, true, Color.White);
+                                menuOption[j - minMenu].Texture = text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_GAMERTAG_SIZE, sessions[j].HostGamertag, true, Color.White);
                             }
                             cursor.position.Z = menuOption[currentMenu - minMenu].position.Z;
                             UpdatePreview();
@@ -532,7 +532,7 @@ namespace Glide
                                 }
                                 for (int j = minMenu; j <= maxMenu; j++)
                                 {
-                                    menuOption[j - minMenu].Texture = text.CreateText(512, 128, Constants.MENU_GAMERTAG_SIZE, sessions[j].HostGamertag, true, Color.White);
+                                    menuOption[j - minMenu].Texture = text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_GAMERTAG_SIZE, sessions[j].HostGamertag, true, Color.White);
                                 }
                             }
                             cursor.position.Z = menuOption[currentMenu - minMenu].position.Z;
@@ -567,7 +567,7 @@ namespace Glide
                                 }
                                 for (int j = minMenu; j <= maxMenu; j++)
                                 {
-                                    menuOption[j - minMenu].Texture = text.CreateText(512, 128, Constants.MENU_GAMERTAG_SIZE, sessions[j].HostGamertag, true, Color.White);
+                                    menuOption[j - minMenu].Texture = text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_GAMERTAG_SIZE, sessions[j].HostGamertag, true, Color.White);
                                 }
                             }
                             cursor.position.Z = menuOption[currentMenu - minMenu].position.Z;
@@ -756,7 +756,7 @@ namespace Glide
                     }
                     for (int i = 0; i < showCount; i++)
                     {
-                        menuOption[i].Texture = text.CreateText(512, 128, Constants.MENU_GAMERTAG_SIZE, sessions[i].HostGamertag, true, Color.White);
+                        menuOption[i].Texture = text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_GAMERTAG_SIZE, sessions[i].HostGamertag, true, Color.White);
                     }
                     minMenu = 0;
                     maxMenu = showCount - 1;
@@ -764,7 +764,7 @@ namespace Glide
                 }
                 else
                 {
-                    menuOption[0].Texture = text.CreateText(512, 128, Constants.MENU_GAMERTAG_SIZE, "No games", true, Color.White);
+                    menuOption[0].Texture = text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_GAMERTAG_SIZE, "No games", true, Color.White);
                 }
             }
             catch (InvalidOperationException e)

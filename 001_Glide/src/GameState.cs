@@ -253,16 +253,16 @@ namespace Glide
             displayBorder = new MenuOption(asset.LoadModel(AssetManager.ASSET_BORDER),
                 asset.LoadTexture(AssetManager.ASSET_BORDER_TEXTURE), Vector3.Zero, asset);
             quitText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU)
-				, text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Quit", true, Color.White)
+				, text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Quit", true, Color.White)
 				, Constants.QUIT_POSITION, asset);
             quitIcon = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), asset.LoadTexture(AssetManager.ASSET_QUIT)
 				, Constants.QUIT_POSITION, asset);
             resetText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-				text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "     Reset Puck",
+				text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "     Reset Puck",
                             true, Color.White), Constants.READY_POSITION, asset);
             resetIcon = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), asset.LoadTexture(AssetManager.ASSET_RESET)
 				, Constants.READY_POSITION, asset);
-            emptyText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "", true, Color.White)
+            emptyText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "", true, Color.White)
                     , new Vector3(0f, 0f, 0f), asset);
             displayText1 = emptyText;
             displayText2 = emptyText;
@@ -526,7 +526,7 @@ namespace Glide
 				        {
 				            displayText1 =
 				                new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-				                    text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Goal!", true,
+				                    text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Goal!", true,
 				                        Color.Green), new Vector3(0.0f, 0, 0.2f), asset);
 				            displayText2 = emptyText;
                             if (session.SessionType == NetworkSessionType.Local && session.LocalGamers.Count == 1)
@@ -545,7 +545,7 @@ namespace Glide
 				    {
 				        displayText1 =
 				            new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-				                text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Goal!", true,
+				                text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Goal!", true,
 				                    Color.Green), new Vector3(0.0f, 0, 0.2f), asset);
 				        displayText2 = emptyText;
                         if (session.SessionType == NetworkSessionType.Local && session.LocalGamers.Count == 1)
@@ -583,7 +583,7 @@ namespace Glide
 				        {
 				            displayText1 =
 				                new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-				                    text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Goal!", true,
+				                    text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Goal!", true,
 				                        Color.Green), new Vector3(0.0f, 0, 0.2f), asset);
 				            displayText2 = emptyText;
                             if (session.SessionType == NetworkSessionType.Local && session.LocalGamers.Count == 1)
@@ -602,7 +602,7 @@ namespace Glide
 				    {
 				        displayText1 =
 				            new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-				                text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Goal!", true, Color.Green),
+				                text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Goal!", true, Color.Green),
 				                new Vector3(0.0f, 0, 0.2f), asset);
 				        displayText2 = emptyText;
                         if (session.SessionType == NetworkSessionType.Local && session.LocalGamers.Count == 1)
@@ -635,19 +635,19 @@ namespace Glide
 		        case Side.LEFT:
 		            gameWinsLeft +=1;
 		            displayText1 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-				        	text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Left Side Wins", true, Color.Green),
+				        	text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Left Side Wins", true, Color.Green),
 				        	new Vector3(0.0f, 0, -1.4f), asset);
 		            displayText2 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-				        	text.CreateText(512, 128, Constants.MENU_OPTION_SIZE,score1b+""+score1a +" - "+score2b+""+score2a,true,
+				        	text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE,score1b+""+score1a +" - "+score2b+""+score2a,true,
                         Color.Green), new Vector3(0.0f, 0, 1.8f), asset);
 		            break;
 		        case Side.RIGHT:
 		            gameWinsRight +=1;
 		            displayText1 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-				        	text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Right Side Wins", true, Color.Green),
+				        	text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Right Side Wins", true, Color.Green),
 				        	new Vector3(0.0f, 0, -1.4f), asset);
 		            displayText2 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-				        	text.CreateText(512, 128, Constants.MENU_OPTION_SIZE,score1b+""+score1a +" - "+score2b+""+score2a,true, Color.Green)
+				        	text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE,score1b+""+score1a +" - "+score2b+""+score2a,true, Color.Green)
 				        	, new Vector3(0.0f, 0, 1.8f), asset);
                     break;
 		    }
@@ -665,18 +665,18 @@ namespace Glide
             {
                 case Side.LEFT:
                     displayText1 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-				    	text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Match Win: Left" ,true, Color.Green),
+				    	text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Match Win: Left" ,true, Color.Green),
 				    	new Vector3(0.0f, 0, -1.4f), asset);
                     displayText2 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-				    		text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, gameWinsLeft + " - " + gameWinsRight, true,
+				    		text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, gameWinsLeft + " - " + gameWinsRight, true,
 				            Color.Green), new Vector3(0.0f, 0, 1.8f), asset);
                     break;
                 case Side.RIGHT:
                     displayText1 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-					    	text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Match Win: Right", true, Color.Green)
+					    	text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Match Win: Right", true, Color.Green)
 					    	, new Vector3(0.0f, 0, -1.4f), asset);
                     displayText2 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-				    		text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, gameWinsLeft + " - " + gameWinsRight, true,
+				    		text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, gameWinsLeft + " - " + gameWinsRight, true,
 				            Color.Green), new Vector3(0.0f, 0, 1.8f), asset);
                     break;
             }
@@ -922,10 +922,10 @@ namespace Glide
 					else
 					{
 						displayText1 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-				        	text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Game Starts", true, Color.Green)
+				        	text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Game Starts", true, Color.Green)
 							, new Vector3(0.0f, 0, -1.4f), asset);
 						displayText2 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-				        	text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "in "+(Constants.TIMER_LENGTH[0]/1000-
+				        	text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "in "+(Constants.TIMER_LENGTH[0]/1000-
                         timer.Elapsed.Seconds),true, Color.Green), new Vector3(0.0f, 0, 1.8f), asset);
 					}
 					break;

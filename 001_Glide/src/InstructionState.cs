@@ -23,7 +23,7 @@ namespace Glide
         protected override void CreateMenu()
         {
             // Create the menu entry object
-            menuTitle = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "", true, Color.Green), 
+            menuTitle = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, "", true, Color.Green), 
                 Constants.MENU_TITLE_POSITION, asset);
 
             // Clear menu options, as infinite version doesn't need any
@@ -39,30 +39,30 @@ namespace Glide
 
             // Create instruction pages
             pages = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), new Texture2D[] {
-                 text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "1 / 10", true, Color.Green),
-                 text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "2 / 10", true, Color.Green), 
-                 text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "3 / 10", true, Color.Green),
-                 text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "4 / 10", true, Color.Green), 
-                 text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "5 / 10", true, Color.Green),
-                 text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "6 / 10", true, Color.Green), 
-                 text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "7 / 10", true, Color.Green),
-                 text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "8 / 10", true, Color.Green),
-                 text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "9 / 10", true, Color.Green),
-                 text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "10 / 10", true, Color.Green)},
+                 text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "1 / 10", true, Color.Green),
+                 text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "2 / 10", true, Color.Green), 
+                 text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "3 / 10", true, Color.Green),
+                 text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "4 / 10", true, Color.Green), 
+                 text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "5 / 10", true, Color.Green),
+                 text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "6 / 10", true, Color.Green), 
+                 text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "7 / 10", true, Color.Green),
+                 text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "8 / 10", true, Color.Green),
+                 text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "9 / 10", true, Color.Green),
+                 text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "10 / 10", true, Color.Green)},
                 Constants.MENU_POSITION[5], asset);
 
             // Create instruction titles
             titles = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), new Texture2D[] {
-                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Controls", true, Color.Green), 
-                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Basics", true, Color.Green),
-                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Basics", true, Color.Green), 
-                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Basics", true, Color.Green),
-                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Practice", true, Color.Green), 
-                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Puckbreaker", true, Color.Green),
-                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Puckbreaker", true, Color.Green), 
-                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Puckbreaker", true, Color.Green),
-                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Puckbreaker", true, Color.Green),
-                 text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Puckbreaker", true, Color.Green)},
+                 text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, "Controls", true, Color.Green), 
+                 text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, "Basics", true, Color.Green),
+                 text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, "Basics", true, Color.Green), 
+                 text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, "Basics", true, Color.Green),
+                 text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, "Practice", true, Color.Green), 
+                 text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, "Puckbreaker", true, Color.Green),
+                 text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, "Puckbreaker", true, Color.Green), 
+                 text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, "Puckbreaker", true, Color.Green),
+                 text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, "Puckbreaker", true, Color.Green),
+                 text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, "Puckbreaker", true, Color.Green)},
                 Constants.MENU_TITLE_POSITION, asset);
 
             items.canSlide = true;

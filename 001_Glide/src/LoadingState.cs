@@ -72,13 +72,13 @@ namespace Glide
             // index and never renders text again.
             loadingText = new MenuOption[3];
             loadingText[0] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Loading.", false, Color.White),
+                text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, "Loading.", false, Color.White),
                 Constants.MENU_POSITION[0], asset);
             loadingText[1] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Loading..", false, Color.White),
+                text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, "Loading..", false, Color.White),
                 Constants.MENU_POSITION[0], asset);
             loadingText[2] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Loading...", false, Color.White),
+                text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, "Loading...", false, Color.White),
                 Constants.MENU_POSITION[0], asset);
             textCount = 0;
             timer = new Stopwatch();

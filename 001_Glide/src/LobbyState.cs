@@ -153,11 +153,11 @@ namespace Glide
 
             borderView = Matrix.CreateLookAt(new Vector3(0, 70, 0), new Vector3(0, 0, 0), new Vector3(0, 0, -1));
             displayBorder = new MenuOption(asset.LoadModel(AssetManager.ASSET_BORDER), asset.LoadTexture(AssetManager.ASSET_BORDER_TEXTURE), Vector3.Zero, asset);
-            quitText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Quit", true, Color.White), Constants.QUIT_POSITION, asset);
+            quitText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Quit", true, Color.White), Constants.QUIT_POSITION, asset);
             quitIcon = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), asset.LoadTexture(AssetManager.ASSET_QUIT), Constants.QUIT_POSITION, asset);
-            readyText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "   Confirm", true, Color.White), Constants.READY_POSITION, asset);
+            readyText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "   Confirm", true, Color.White), Constants.READY_POSITION, asset);
             readyIcon = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), asset.LoadTexture(AssetManager.ASSET_READY), Constants.READY_POSITION, asset);
-            emptyText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "", true, Color.White), new Vector3(0, 0, 0), asset);
+            emptyText = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "", true, Color.White), new Vector3(0, 0, 0), asset);
 
             displayText1 = emptyText;
             displayText2 = emptyText;
@@ -215,8 +215,8 @@ namespace Glide
             else
             {
                 hostQuit = true;
-                displayText1 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "The host has", true, Color.Green), new Vector3(0, 0, -1.2f), asset);
-                displayText2 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "ended the game", true, Color.Green), new Vector3(0, 0, 1.4f), asset);
+                displayText1 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "The host has", true, Color.Green), new Vector3(0, 0, -1.2f), asset);
+                displayText2 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "ended the game", true, Color.Green), new Vector3(0, 0, 1.4f), asset);
                 timerState = TimerState.MATCH_END;
                 timer.Reset();
                 timer.Start();
@@ -255,8 +255,8 @@ namespace Glide
         {
             if (!e.Gamer.IsHost && !hostQuit)
             {
-                displayText1 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, e.Gamer.Gamertag, true, Color.Green), new Vector3(0, 0, -1.2f), asset);
-                displayText2 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "left game", true, Color.Green), new Vector3(0, 0, 1.4f), asset);
+                displayText1 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, e.Gamer.Gamertag, true, Color.Green), new Vector3(0, 0, -1.2f), asset);
+                displayText2 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "left game", true, Color.Green), new Vector3(0, 0, 1.4f), asset);
                 timer.Start();
                 timerState = TimerState.GAME_END;
             }
@@ -301,8 +301,8 @@ namespace Glide
 
                     e.Gamer.Tag = cursors[i];
 
-                    tagsLeft[i] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_GAMERTAG_SIZE, e.Gamer.Gamertag, true, new Color(Constants.PLAYER_COLOR[i])), Constants.LOBBY_GAMERTAG_LEFT[i], asset);
-                    tagsRight[i] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(512, 128, Constants.MENU_GAMERTAG_SIZE, e.Gamer.Gamertag, true, new Color(Constants.PLAYER_COLOR[i])), Constants.LOBBY_GAMERTAG_RIGHT[i], asset);
+                    tagsLeft[i] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_GAMERTAG_SIZE, e.Gamer.Gamertag, true, new Color(Constants.PLAYER_COLOR[i])), Constants.LOBBY_GAMERTAG_LEFT[i], asset);
+                    tagsRight[i] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_GAMERTAG_SIZE, e.Gamer.Gamertag, true, new Color(Constants.PLAYER_COLOR[i])), Constants.LOBBY_GAMERTAG_RIGHT[i], asset);
 
                     return;
                 }

@@ -15,7 +15,7 @@ namespace Glide
         protected override void CreateMenu()
         {
             menuTitle = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Net Game", true, Color.Green),
+                text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, "Net Game", true, Color.Green),
                 Constants.MENU_POSITION[0], asset);
 
             menuOption = new MenuOption[4];
@@ -23,19 +23,19 @@ namespace Glide
             //create the menu structure (title, options)
 
             menuOption[0] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "New Live Game", true, Color.White),
+                text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "New Live Game", true, Color.White),
                 Constants.MENU_POSITION[1], asset);
 
             menuOption[1] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Join Live Game", true, Color.White),
+                text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Join Live Game", true, Color.White),
                 Constants.MENU_POSITION[2], asset);
 
             menuOption[2] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "New Link Game", true, Color.White),
+                text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "New Link Game", true, Color.White),
                 Constants.MENU_POSITION[3], asset);
 
             menuOption[3] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Join Link Game", true, Color.White),
+                text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Join Link Game", true, Color.White),
                 Constants.MENU_POSITION[4], asset);
 
         }
@@ -108,31 +108,31 @@ namespace Glide
 
             menuOption = new MenuOption[6];
             menuOption[0] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Local Game", true, Color.White),
+                text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Local Game", true, Color.White),
                 Constants.MENU_POSITION[0], asset);
 
             menuOption[1] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Net Game", true, Color.White),
+                text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Net Game", true, Color.White),
                 Constants.MENU_POSITION[1], asset);
 
             menuOption[2] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Puckbreaker", true, Color.White),
+                text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Puckbreaker", true, Color.White),
                 Constants.MENU_POSITION[2], asset);
 
             menuOption[3] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Instructions", true, Color.White),
+                text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Instructions", true, Color.White),
                 Constants.MENU_POSITION[3], asset);
 
             menuOption[4] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Credits", true, Color.White),
+                text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Credits", true, Color.White),
                 Constants.MENU_POSITION[4], asset);
 
             exitMenu = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Exit", true, Color.White),
+                text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Exit", true, Color.White),
                 Constants.MENU_POSITION[5], asset);
 
             buyMenu = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                text.CreateText(512, 128, Constants.MENU_OPTION_SIZE, "Buy / Exit", true, Color.White),
+                text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Buy / Exit", true, Color.White),
                 Constants.MENU_POSITION[5], asset);
 
             if (Guide.IsTrialMode == true)

@@ -53,7 +53,7 @@ namespace Glide
             player2.IsMuted = true;
             
             menuTitle = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "Glide", true, Color.White),
+                text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, "Glide", true, Color.White),
                 Constants.MENU_TITLE_POSITION, asset);
 
             menuOption = new MenuOption[2];
@@ -65,7 +65,7 @@ namespace Glide
                 Constants.INSTRUCTION_POSITION, asset);
 
             menuOption[1] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-                text.CreateText(512, 128, Constants.MENU_TITLE_SIZE, "", true, Color.White),
+                text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, "", true, Color.White),
                 Constants.INSTRUCTION_POSITION, asset);
 
             menuOption[1].isKeyed = true;
