@@ -1,7 +1,5 @@
 using System;
 
-#if XBOX360
-using mathHelper = Microsoft.Xna.Framework.MathHelper;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
@@ -10,21 +8,8 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
-#else
-using mathHelper = Microsoft.Xna.Framework.MathHelper;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
-#endif
 
 using System.Diagnostics;
-
-using Glide;
 
 namespace Glide
 {
@@ -84,28 +69,23 @@ namespace Glide
         public LobbyState(StateManager newParent, NetworkSession newSession, PuckType newPuck, NSSurfaceType newSurface, int newGameLimit, int newScoreLimit)
             : base(newParent)
         {
-            camera = new Camera(new Vector3(0, 10, 110), Quaternion.CreateFromYawPitchRoll(0, mathHelper.Pi / 4, 0), true);
-#if WINDOWS
-            projMatrix = Matrix.CreatePerspectiveFieldOfView(mathHelper.ToRadians(Constants.FIELD_OF_VIEW), 
+            camera = new Camera(new Vector3(0, 10, 110), Quaternion.CreateFromYawPitchRoll(0, MathHelper.Pi / 4, 0), true);
+            projMatrix = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(Constants.FIELD_OF_VIEW),
                 parent.Game.GraphicsDevice.Viewport.AspectRatio, Constants.MIN_VIEWING_DEPTH, Constants.MAX_VIEWING_DEPTH);
-#else
-            projMatrix = Matrix.CreatePerspectiveFieldOfView(mathHelper.ToRadians(Constants.FIELD_OF_VIEW),
-                parent.Game.GraphicsDevice.Viewport.AspectRatio, Constants.MIN_VIEWING_DEPTH, Constants.MAX_VIEWING_DEPTH);
-#endif
             surfaceType = newSurface;
 
-            cursors = new MalletModel[4];
-            tagsLeft = new MenuOption[4];
-            tagsRight = new MenuOption[4];
-            ready = new bool[4];
-            for (int i = 0; i < 4; i++)
+            cursors = new MalletModel[Constants.MAX_PLAYERS];
+            tagsLeft = new MenuOption[Constants.MAX_PLAYERS];
+            tagsRight = new MenuOption[Constants.MAX_PLAYERS];
+            ready = new bool[Constants.MAX_PLAYERS];
+            for (int i = 0; i < Constants.MAX_PLAYERS; i++)
             {
                 tagsLeft[i] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), Vector3.Zero, asset);
                 tagsRight[i] = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU), Vector3.Zero, asset);
 
                 ready[i] = false;
             }
-            gamers = new LocalNetworkGamer[4];
+            gamers = new LocalNetworkGamer[Constants.MAX_PLAYERS];
 
             gamerID = new int[] { -1, -1, -1, -1 };
 
@@ -225,7 +205,7 @@ namespace Glide
 
         void NSGameEnded(object sender, GameEndedEventArgs e)
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Constants.MAX_PLAYERS; i++)
             {
                 bool found = false;
                 ready[i] = false;
@@ -261,7 +241,7 @@ namespace Glide
                 timerState = TimerState.GAME_END;
             }
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Constants.MAX_PLAYERS; i++)
             {
                 if (e.Gamer.Id == gamerID[i])
                 {
@@ -281,7 +261,7 @@ namespace Glide
 
         void NSGamerJoined(object sender, GamerJoinedEventArgs e)
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Constants.MAX_PLAYERS; i++)
             {
                 if (gamerID[i] == -1)
                 {
@@ -317,7 +297,7 @@ namespace Glide
             room.Draw(viewMatrix, projMatrix);
             table.Draw(ref viewMatrix);
               
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Constants.MAX_PLAYERS; i++)
             {
                 if (cursors[i] != null)
                 {
@@ -384,7 +364,7 @@ namespace Glide
 
             graphics.GraphicsDevice.RenderState.CullMode = CullMode.CullClockwiseFace;
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Constants.MAX_PLAYERS; i++)
             {
                 if (cursors[i] != null)
                 {
@@ -466,7 +446,7 @@ namespace Glide
                 }
             }
             
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Constants.MAX_PLAYERS; i++)
             {
                 if (cursors[i] != null)
                 {
@@ -584,7 +564,7 @@ namespace Glide
                                 packetReader.ReadInt32();
                                 packetReader.ReadSingle();
 
-                                for (int i = 0; i < 4; i++)
+                                for (int i = 0; i < Constants.MAX_PLAYERS; i++)
                                 {
                                     packetReader.ReadByte();
                                     packetReader.ReadInt32();
@@ -595,7 +575,7 @@ namespace Glide
 
                                 byte id = packetReader.ReadByte();
 
-                                for (int i = 0; i < 4; i++)
+                                for (int i = 0; i < Constants.MAX_PLAYERS; i++)
                                 {
                                     if (gamerID[i] == id && cursors[i] != null)
                                     {
@@ -623,7 +603,7 @@ namespace Glide
 
                 if (localGamer != null)
                 {
-                    for (int i = 0; i < 4; i++)
+                    for (int i = 0; i < Constants.MAX_PLAYERS; i++)
                     {
                         if (localGamer.Id == gamerID[i])
                         {
@@ -686,7 +666,7 @@ namespace Glide
                     {
                         session.ResetReady();
 
-                        for (int i = 0; i < 4; i++)
+                        for (int i = 0; i < Constants.MAX_PLAYERS; i++)
                         {
                             ready[i] = false;
                         }
@@ -735,7 +715,7 @@ namespace Glide
                 return;
             }
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Constants.MAX_PLAYERS; i++)
             {
                 if (cursors[i] != null && gamer.Id == gamerID[i])
                 {
