@@ -63,12 +63,12 @@ namespace Glide
 
         private Effect surfaceEffect;
 
-        public FindGameState(StateManager newParent, NetworkSessionType newSession, List<SignedInGamer> newGamers)
+        public FindGameState(StateManager newParent, NetworkSessionType newSessionType, List<SignedInGamer> newGamers)
             : base(newParent)
         {
             searching = false;
 
-            sessionType = newSession;
+            sessionType = newSessionType;
 
             gamers = newGamers;
 
@@ -129,7 +129,7 @@ namespace Glide
             puckGlowDuck = asset.LoadModel(AssetManager.ASSET_PUCK_GLOW_DUCK);
             currentPuck = null;
             currentPuckType = PuckType.ROUND;
-            rotMatrix = Matrix.CreateFromYawPitchRoll(0.7853982f, 0, 0);
+            rotMatrix = Matrix.CreateFromYawPitchRoll(MathHelper.Pi / 4, 0, 0);
             rotation = 0;
 
             gameCount = 0;
@@ -588,7 +588,7 @@ namespace Glide
                                     NetworkSession networkSession = NetworkSession.Join(sessions[currentMenu]);
                                     int scoreLimit = 0;
                                     int gameCount = 0;
-                                    switch ((NSScoreLimit)networkSession.SessionProperties[4])
+                                    switch ((NSScoreLimit)networkSession.SessionProperties[(int)NSPropertyIndex.SCORE_LIMIT])
                                     {
                                         case NSScoreLimit.SUDDEN_DEATH:
                                             scoreLimit = 1;
@@ -606,7 +606,7 @@ namespace Glide
                                             scoreLimit = 0;
                                             break;
                                     }
-                                    switch ((NSGameCount)networkSession.SessionProperties[3])
+                                    switch ((NSGameCount)networkSession.SessionProperties[(int)NSPropertyIndex.GAME_COUNT])
                                     {
                                         case NSGameCount.SINGLE_GAME:
                                             gameCount = 1;
@@ -626,8 +626,8 @@ namespace Glide
                                     parent.Pop();
                                     parent.Push(new LobbyState(parent,
                                         networkSession,
-                                        (PuckType)networkSession.SessionProperties[2].Value,
-                                        (NSSurfaceType)networkSession.SessionProperties[6].Value,
+                                        (PuckType)networkSession.SessionProperties[(int)NSPropertyIndex.PUCK_TYPE].Value,
+                                        (NSSurfaceType)networkSession.SessionProperties[(int)NSPropertyIndex.SURFACE_TYPE].Value,
                                         gameCount,
                                         scoreLimit));
 
@@ -677,8 +677,8 @@ namespace Glide
 
         private void UpdatePreview()
         {
-            currentPuckType = (PuckType)sessions[currentMenu].SessionProperties[2].Value;
-            surfaceType = (NSSurfaceType)sessions[currentMenu].SessionProperties[6].Value;
+            currentPuckType = (PuckType)sessions[currentMenu].SessionProperties[(int)NSPropertyIndex.PUCK_TYPE].Value;
+            surfaceType = (NSSurfaceType)sessions[currentMenu].SessionProperties[(int)NSPropertyIndex.SURFACE_TYPE].Value;
             switch (currentPuckType)
             {
                 case PuckType.ROUND:
@@ -695,7 +695,7 @@ namespace Glide
                     break;
             }
 
-            switch ((NSScoreLimit)sessions[currentMenu].SessionProperties[4])
+            switch ((NSScoreLimit)sessions[currentMenu].SessionProperties[(int)NSPropertyIndex.SCORE_LIMIT])
             {
                 case NSScoreLimit.SUDDEN_DEATH:
                     scoreCount = 1;
@@ -714,7 +714,7 @@ namespace Glide
                     gameCount = 1;
                     return;
             }
-            switch ((NSGameCount)sessions[currentMenu].SessionProperties[3])
+            switch ((NSGameCount)sessions[currentMenu].SessionProperties[(int)NSPropertyIndex.GAME_COUNT])
             {
                 case NSGameCount.SINGLE_GAME:
                     gameCount = 1;

@@ -753,7 +753,7 @@ namespace Glide
             }
             puck.Draw(viewMatrix, projMatrix, false);
 			//Draw shadows
-            if ((int)graphics.GraphicsDevice.DepthStencilBuffer.Format != -1)
+            if (graphics.GraphicsDevice.DepthStencilBuffer.Format != DepthFormat.Unknown)
 			{
                 graphics.GraphicsDevice.Clear(ClearOptions.Stencil
 					, Constants.BACKGROUND_COLOR, 0, 0);
@@ -925,7 +925,7 @@ namespace Glide
 				        	text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "Game Starts", true, Color.Green)
 							, new Vector3(0.0f, 0, -1.4f), asset);
 						displayText2 = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
-				        	text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "in "+(Constants.TIMER_LENGTH[0]/1000-
+				        	text.CreateText(Constants.MENU_OPTION_WIDTH, Constants.MENU_OPTION_HEIGHT, Constants.MENU_OPTION_SIZE, "in "+(Constants.TIMER_LENGTH[(int)TimerState.GAME_START]/1000-
                         timer.Elapsed.Seconds),true, Color.Green), new Vector3(0.0f, 0, 1.8f), asset);
 					}
 					break;
@@ -1076,7 +1076,7 @@ namespace Glide
                                 {
                                     byte idToBeMoved = packetReader.ReadByte();
                                     packedVector.PackedValue = packetReader.ReadUInt32();
-                                    if (((NetworkGamer)lGamer).IsHost)
+                                    if (lGamer.IsHost)
                                     {
                                         for (int pl = 0; pl < Constants.MAX_PLAYERS; pl++)
                                         {

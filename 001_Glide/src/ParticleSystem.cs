@@ -100,10 +100,9 @@ namespace Glide {
 
             vertexDeclaration = new VertexDeclaration(Game.GraphicsDevice, ParticleVertex.VertexElements);
 
-            // The same 32 bytes per particle is used as the stride in SetSource and
-            // AddNewParticlesToVertexBuffer, so all three must agree; 100 particles need 3200
-            // bytes.
-            int vertexBufferSize = 32 * particles.Length;
+            // The same ParticleVertex.SizeInBytes (32) per particle is the stride in SetSource and
+            // AddNewParticlesToVertexBuffer; 100 particles need 3200 bytes.
+            int vertexBufferSize = ParticleVertex.SizeInBytes * particles.Length;
 
             // WriteOnly because the CPU keeps its own copy in particles and never reads the buffer
             // back; Points because the buffer is drawn as a point list.
@@ -309,7 +308,7 @@ namespace Glide {
                 effectTimeParameter.SetValue(currentTime);
 
                 // Set the particle vertex buffer to begin drawing the points.
-                Game.GraphicsDevice.Vertices[0].SetSource(vertexBuffer, 0, 32);
+                Game.GraphicsDevice.Vertices[0].SetSource(vertexBuffer, 0, ParticleVertex.SizeInBytes);
                 // Stream source and declaration are both set before Begin so the points are read
                 // with the particle vertex layout.
                 Game.GraphicsDevice.VertexDeclaration = vertexDeclaration;
@@ -361,7 +360,7 @@ namespace Glide {
         private void AddNewParticlesToVertexBuffer()
         {
             // Offsets are in bytes, so slot 95 starts at byte 3040.
-            int stride = 32;
+            int stride = ParticleVertex.SizeInBytes;
 
             if (firstNewParticle < firstFreeParticle)
             {
@@ -513,7 +512,7 @@ namespace Glide {
 
             // The 2D position's Y becomes world Z at height 0; radius 2, position (3, 4) and angle
             // 0 give (5, 0, 4).
-            return new Vector3((position.X + x * radius), 0, (position.Y + y * radius + 0));
+            return new Vector3(position.X + x * radius, 0, position.Y + y * radius);
         }
 
         /// <summary>
