@@ -24,10 +24,6 @@ using FarseerGames.FarseerPhysics.Collisions;
 
 namespace Glide
 {
-    /// <summary>
-    /// The asset, audio, text, graphics, input, parent and gamepad-state members used below are not
-    /// declared in this class, so they come from BaseState.
-    /// </summary>
     public class BreakerState : BaseState
     {
         // Fields.
@@ -396,12 +392,12 @@ namespace Glide
             puck.physicsBody.ResetDynamics();
             puck.physicsBody.Position = new Vector2(Constants.PUCK_LEFT_START.X, Constants.PUCK_LEFT_START.Z);
             // newLevel must be a valid index; GoalScored wraps it and the constructor passes 0.
-            Level newLower = LevelManager.levels[newLevel];
+            Level level = LevelManager.levels[newLevel];
             for (int i = 0; i < LevelManager.MAX_BLOCKS; i++)
             {
                 // Blocks set to NONE stay in the pool but are left out of blockList, so they are
                 // neither drawn nor counted.
-                blocks[i].SetType(newLower.types[i]);
+                blocks[i].SetType(level.types[i]);
                 if (blocks[i].type != BlockType.NONE)
                 {
                     blockList.Add(blocks[i]);

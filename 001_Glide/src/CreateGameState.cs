@@ -30,10 +30,10 @@ namespace Glide
         /// </summary>
         private List<SignedInGamer> gamers;
 
-        public CreateGameState(StateManager newParent, NetworkSessionType newSession, List<SignedInGamer> newGamers)
+        public CreateGameState(StateManager newParent, NetworkSessionType newSessionType, List<SignedInGamer> newGamers)
             : base(newParent)
         {
-            sessionType = newSession;
+            sessionType = newSessionType;
             gamers = newGamers;
 
             // Without a visibility choice every item moves up one slot: the title takes option 0's

@@ -57,11 +57,11 @@ namespace Glide
             }
             foreach (ModelMesh mesh in model.Meshes)
             {
-                foreach (Effect effect1 in mesh.Effects)
+                foreach (Effect meshEffect in mesh.Effects)
                 {
-                    effect1.Parameters["EyePosition"].SetValue(new Vector3(0, 10, 110));
-                    effect1.Parameters["DirLight0Direction"].SetValue(new Vector3(0, -1.3f, -1.3f));
-                    effect1.Parameters["DirLight0DiffuseColor"].SetValue(Vector3.One);
+                    meshEffect.Parameters["EyePosition"].SetValue(new Vector3(0, 10, 110));
+                    meshEffect.Parameters["DirLight0Direction"].SetValue(new Vector3(0, -1.3f, -1.3f));
+                    meshEffect.Parameters["DirLight0DiffuseColor"].SetValue(Vector3.One);
                 }
             }
         }

@@ -10,12 +10,12 @@ namespace Glide
         public Side side;
         public Position position;
 
-        public PlayerState(PlayerIndex newIndex, Vector3 newColor, Side newSide, Position newPostition)
+        public PlayerState(PlayerIndex newIndex, Vector3 newColor, Side newSide, Position newPosition)
         {
             index = newIndex;
             color = newColor;
             side = newSide;
-            position = newPostition;
+            position = newPosition;
         }
     }
 }

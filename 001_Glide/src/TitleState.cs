@@ -18,10 +18,10 @@ namespace Glide
         int fadeState;
 
         Video logo;
-        VideoPlayer player;
+        VideoPlayer logoPlayer;
 
         Video alpha;
-        VideoPlayer player2;
+        VideoPlayer alphaPlayer;
 
         bool showLogo;
 
@@ -46,11 +46,11 @@ namespace Glide
             logo = asset.LoadVideo(AssetManager.ASSET_LOGO);
             alpha = asset.LoadVideo(AssetManager.ASSET_LOGO_ALPHA);
 
-            player = new VideoPlayer();
-            player.IsMuted = true;
+            logoPlayer = new VideoPlayer();
+            logoPlayer.IsMuted = true;
 
-            player2 = new VideoPlayer();
-            player2.IsMuted = true;
+            alphaPlayer = new VideoPlayer();
+            alphaPlayer.IsMuted = true;
             
             menuTitle = new MenuOption(asset.LoadModel(AssetManager.ASSET_MENU),
                 text.CreateText(Constants.MENU_TITLE_WIDTH, Constants.MENU_TITLE_HEIGHT, Constants.MENU_TITLE_SIZE, "Glide", true, Color.White),
@@ -184,8 +184,8 @@ namespace Glide
 
                 if (showLogo)
                 {
-                    menuOption[1].Texture = player.GetTexture();
-                    menuOption[1].mask = player2.GetTexture();
+                    menuOption[1].Texture = logoPlayer.GetTexture();
+                    menuOption[1].mask = alphaPlayer.GetTexture();
 
                     menuOption[1].Draw(viewMatrix, projMatrix, Vector3.One);
                 }
@@ -234,8 +234,8 @@ namespace Glide
                         menuOption[0].Next();
                         if (menuOption[0].Selected() == 0)
                         {
-                            player.Play(logo);
-                            player2.Play(alpha);
+                            logoPlayer.Play(logo);
+                            alphaPlayer.Play(alpha);
 
                             showLogo = true;
                         }
