@@ -65,7 +65,7 @@ namespace ZenlaTec
 
 	#endregion
 
-	#region Structures
+	#region Vectors
 
 	public class tVector2
 	{
@@ -86,8 +86,7 @@ namespace ZenlaTec
 
 		public Int32 ControlIndex()
 		{
-			Int32 t = controlIndex;
-			return t;
+			return controlIndex;
 		}
 	}
 }
