@@ -31,7 +31,7 @@ namespace WindowsGame1
         int titleSwitch;
 
         //textures
-        private Texture2D monster1, chicken, dog, bus, cow, human, tree, timerTexture, fireballTexture, background, fail, win, credits, titleScreen, instructionScreen;
+        private Texture2D monster1, chicken, goat, bus, cow, human, tree, timerTexture, fireballTexture, background, fail, win, credits, titleScreen, instructionScreen;
        
         //Sounds
         SFXManager sfx;
@@ -190,7 +190,7 @@ namespace WindowsGame1
            
             //load the BOs
             chicken = Content.Load<Texture2D>(@"Textures\chicken");
-            dog = Content.Load<Texture2D>(@"Textures\goat");
+            goat = Content.Load<Texture2D>(@"Textures\goat");
             chainTexture = Content.Load<Texture2D>(@"Textures\chain");
             bus = Content.Load<Texture2D>(@"Textures\bus");
             cow = Content.Load<Texture2D>(@"Textures\cow");
@@ -269,7 +269,7 @@ namespace WindowsGame1
         private void PrepareBOs()
         {
             listOfBOs.Add(new GameObject(chicken, 1, true));
-            listOfBOs.Add(new GameObject(dog, 1, true));
+            listOfBOs.Add(new GameObject(goat, 1, true));
             listOfBOs.Add(new GameObject(cow, 1, true));
             listOfBOs.Add(new GameObject(tree, 1, true));
         } 
@@ -696,9 +696,9 @@ namespace WindowsGame1
             if (gamestate == 1)
             {
                 if (monster1Pos.X < 150)
-                    monster1Pos.X = monster1Pos.X + (float)0.02;
+                    monster1Pos.X = monster1Pos.X + 0.02f;
                 if (monster2Pos.X > 650)
-                    monster2Pos.X = monster2Pos.X - (float)0.02;
+                    monster2Pos.X = monster2Pos.X - 0.02f;
             }
             
             if (timer > second)
