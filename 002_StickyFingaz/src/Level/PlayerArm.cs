@@ -98,10 +98,10 @@ namespace StickyFingaz.Level {
         public override void Update(GameTime gameTime) {
             timeExisting += (float)gameTime.ElapsedGameTime.TotalSeconds;
 
-            float fastAfterMax = 2.0f;
+            float fadeTime = 2.0f;
 
-            if (lifeTime - timeExisting < fastAfterMax) {
-                hand.Color = new Color(1, 1, 1, MathHelper.Max(0, (lifeTime - timeExisting) / fastAfterMax));
+            if (lifeTime - timeExisting < fadeTime) {
+                hand.Color = new Color(1, 1, 1, MathHelper.Max(0, (lifeTime - timeExisting) / fadeTime));
                 armStretch.Color = hand.Color;
                 armBase.Color = hand.Color;
             }
