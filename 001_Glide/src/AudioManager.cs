@@ -50,13 +50,7 @@ namespace Glide
         }
         public void StartMusic()
         {
-            if (music != null)
-            {
-                music.Dispose();
-            }
-            musicStopped = false;
-            music = sounds.GetCue(cues[currentTrack]);
-            music.Play();
+            PlayMusic(cues[currentTrack]);
         }
         public void PlayMusic(string musicName)
         {
